@@ -1,0 +1,397 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityStandardAssets.ImageEffects;
+
+/// <summary>
+/// Does the engine's part of loading: builds in code the scenes and the prefabs under Resources that
+/// the scripts look up, with the components and values they read. Art is left out.
+/// </summary>
+public static class Scene
+{
+    public static void Load()
+    {
+        RegisterPrefabs();
+        SceneManager.Register("Loading", BuildLoading);
+        SceneManager.Register("Game", BuildGame);
+        BuildLoading();
+    }
+
+    // ---------------------------------------------------------------- helpers
+
+    static GameObject Obj(string name, Transform parent = null)
+    {
+        GameObject go = new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    static GameObject Obj(string name, Transform parent, Vector3 pos, Quaternion rot)
+    {
+        GameObject go = Obj(name, parent);
+        go.transform.localPosition = pos;
+        go.transform.localRotation = rot;
+        return go;
+    }
+
+    static GameObject UI(string name, Transform parent = null)
+    {
+        GameObject go = GameObject.CreateUI(name);
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    static Text Label(string name, Transform parent, string text = "")
+    {
+        Text t = UI(name, parent).AddComponent<Text>();
+        t.text = text;
+        return t;
+    }
+
+    static Transform Button(string name, Transform parent, string text)
+    {
+        GameObject b = UI(name, parent);
+        b.AddComponent<Image>();
+        b.AddComponent<Button>();
+        Label("Text", b.transform, text);
+        return b.transform;
+    }
+
+    static GameObject Prefab(string path, bool rect = false)
+    {
+        string name = path.Substring(path.LastIndexOf('/') + 1);
+        GameObject go = rect ? GameObject.CreateUI(name) : new GameObject(name);
+        Resources.Register(path, go);
+        return go;
+    }
+
+    static Quaternion Look(Vector3 from, Vector3 to)
+    {
+        return Quaternion.LookRotation(to - from);
+    }
+
+    // ---------------------------------------------------------------- the world
+
+    /// <summary>Where the jumpers take off; distances are measured from it.</summary>
+    public static readonly Vector3 JumpTrigger = new Vector3(0f, 0f, -637.795f);
+
+    /// <summary>The edge of the take-off table: the in-run ends and the landing hill begins here.</summary>
+    public const float EdgeZ = -636f;
+    public const float InRunAngle = 25f;
+    public const float HillAngle = 30f;
+    public const float HillDrop = 3f;
+    public const float HillLength = 250f;
+
+    /// <summary>Height of the ground at z, as the boxes below lay it out.</summary>
+    public static float GroundY(float z)
+    {
+        if (z <= EdgeZ) return (EdgeZ - z) * (float)System.Math.Tan(InRunAngle * Mathf.Deg2Rad) / 1f;
+        float hillEnd = EdgeZ + HillLength;
+        float tan = (float)System.Math.Tan(HillAngle * Mathf.Deg2Rad);
+        if (z <= hillEnd) return -HillDrop - (z - EdgeZ) * tan;
+        return -HillDrop - HillLength * tan;
+    }
+
+    static void Slope(Transform parent, float zTop, float zBottom, float angle)
+    {
+        Vector3 top = new Vector3(0f, GroundY(zTop + 0.001f), zTop);
+        Vector3 bottom = new Vector3(0f, GroundY(zBottom - 0.001f), zBottom);
+        Quaternion rot = Quaternion.Euler(angle, 0f, 0f);
+        float length = Vector3.Distance(top, bottom);
+        GameObject box = Obj("Terrain", parent, (top + bottom) / 2f - rot * Vector3.up * 1f, rot);
+        box.AddComponent<BoxCollider>().size = new Vector3(60f, 2f, length);
+    }
+
+    static void BuildEnvironment()
+    {
+        Transform env = Obj("Enviroment").transform;
+        Transform hill = Obj("skocznia", env).transform;
+        Obj("JumpTrigger", hill, JumpTrigger, Quaternion.identity);
+
+        float inRunTop = EdgeZ - 120f;
+        Slope(env, inRunTop, EdgeZ, InRunAngle);
+        Slope(env, EdgeZ, EdgeZ + HillLength, HillAngle);
+        float outY = GroundY(EdgeZ + HillLength + 1f);
+        GameObject outrun = Obj("Terrain", env, new Vector3(0f, outY - 1f, EdgeZ + HillLength + 100f), Quaternion.identity);
+        outrun.AddComponent<BoxCollider>().size = new Vector3(200f, 2f, 200f);
+
+        Obj("crowd_all", env, new Vector3(40f, GroundY(EdgeZ + HillLength), EdgeZ + HillLength + 20f), Quaternion.identity);
+    }
+
+    static void BuildCameras()
+    {
+        GameObject main = Obj("MainCamera");
+        main.AddComponent<Camera>().fieldOfView = 70f;
+        main.AddComponent<DepthOfField>();
+        main.AddComponent<BlurOptimized>().enabled = false;
+
+        Obj("CameraSkeleton").AddComponent<Camera>();
+
+        Vector3 hillMiddle = new Vector3(0f, GroundY(EdgeZ + 80f), EdgeZ + 80f);
+        Vector3 p = new Vector3(160f, 40f, -600f);
+        Obj("CameraSpotSelection", null, p, Look(p, hillMiddle));
+        p = new Vector3(-30f, 60f, EdgeZ - 140f);
+        Obj("TopObservatorCamera", null, p, Look(p, JumpTrigger));
+        Obj("TopObservatorCamera2", null, new Vector3(-25f, 50f, EdgeZ - 60f), Quaternion.identity);
+        p = new Vector3(-40f, GroundY(EdgeZ + 160f) + 10f, EdgeZ + 140f);
+        Obj("LandingObservatorCamera", null, p, Look(p, hillMiddle));
+        p = new Vector3(0f, GroundY(EdgeZ + 260f) + 15f, EdgeZ + 330f);
+        Obj("SummaryCameraPos", null, p, Look(p, hillMiddle));
+    }
+
+    static void BuildShooter()
+    {
+        GameObject shooter = Obj("Shooter");
+        shooter.AddComponent<Shooter>();
+        Transform body = Obj("Body", shooter.transform).transform;
+        Transform arms = Obj("Arms", body).transform;
+        Transform armsMove = Obj("ArmsMove", arms).transform;
+        GameObject weapon = Obj("Weapon", armsMove);
+        weapon.AddComponent<Animator>();
+        weapon.AddComponent<Weapon>();
+        Obj("weapon", Obj("Armature.001", weapon.transform).transform);
+        Obj("WeaponCamera", armsMove).AddComponent<Camera>();
+        Obj("WorldPos", shooter.transform);
+    }
+
+    // ---------------------------------------------------------------- the menu canvas and HUD
+
+    static void BuildMenuCanvas()
+    {
+        Transform canvas = UI("MenuCanvas").transform;
+        canvas.gameObject.AddComponent<Canvas>();
+
+        GameObject inGame = UI("InGameMenu", canvas);
+        inGame.AddComponent<CanvasGroup>().alpha = 0f;
+        inGame.AddComponent<InGameMenu>();
+        Button("Button_Continue", inGame.transform, "CONTINUE");
+        Button("Button_Options", inGame.transform, "OPTIONS");
+        Button("Button_Quit", inGame.transform, "QUIT");
+
+        Text points = Label("Points", canvas);
+        points.gameObject.AddComponent<Points>();
+
+        GameObject pointsHit = UI("Points_Hit", canvas);
+        for (int i = 0; i < 10; i++) Label("part" + i, pointsHit.transform);
+        UI("Line", pointsHit.transform).AddComponent<Image>();
+        Label("Sum", pointsHit.transform);
+        pointsHit.AddComponent<Points_Hit>();
+
+        GameObject holdBreath = UI("HoldBreath", canvas);
+        holdBreath.AddComponent<Image>();
+        holdBreath.AddComponent<CanvasGroup>();
+        holdBreath.AddComponent<HoldBreath>();
+
+        Label("MultiRun", canvas).gameObject.AddComponent<MultirunText>();
+        Text multiplier = Label("ScoreMultiplier", canvas);
+        multiplier.enabled = false;
+        multiplier.gameObject.AddComponent<ScoreMultiplier>();
+        UI("SkeletonLayer", canvas).AddComponent<RawImage>().color = new Color(1f, 1f, 1f, 0f);
+
+        UI("obj_shown", canvas).transform.localPosition = new Vector3(-700f, 200f, 0f);
+        UI("obj_hidden", canvas).transform.localPosition = new Vector3(-1300f, 200f, 0f);
+        GameObject objectives = UI("Objectives", canvas);
+        Transform missions = UI("missions_group", objectives.transform).transform;
+        for (int i = 0; i < 6; i++)
+        {
+            Text row = Label("mission" + i, missions);
+            UI("done", row.transform).AddComponent<Image>();
+        }
+        foreach (string label in new string[] { "SpotName", "distance", "Round_label", "hit_label", "miss_label", "cash_label", "special_reward" })
+            Label(label, objectives.transform);
+        objectives.AddComponent<ObjectivesPanel>();
+
+        Image curtain = UI("Curtain", canvas).AddComponent<Image>();
+        curtain.color = new Color(1f, 1f, 1f, 0f);
+        curtain.gameObject.AddComponent<Curtain>();
+    }
+
+    // ---------------------------------------------------------------- the shop
+
+    static void ShopItemObj(Transform shop, string prefabName, string itemName, ShopItem.ItemType type, int id, int price,
+        float stat1, float stat2, float stat3)
+    {
+        GameObject go = Obj(itemName, shop);
+        Obj(prefabName, go.transform);
+        ShopItem item = go.AddComponent<ShopItem>();
+        item.itemName = itemName;
+        item.type = type;
+        item.ID = id;
+        item.price = price;
+        if (type == ShopItem.ItemType.Weapon)
+        {
+            item.shoot_sound = "shot_" + prefabName;
+            item.rateOfFire = stat1;
+            item.stability = stat2;
+            item.zoom = stat3;
+        }
+        else
+        {
+            item.focusDuration = stat1;
+            item.focusRecharge = stat2;
+            item.focusPower = stat3;
+        }
+    }
+
+    static void BuildShop()
+    {
+        Transform shop = Obj("WeaponShop3D", null, new Vector3(0f, -500f, 0f), Quaternion.identity).transform;
+        ShopItemObj(shop, "hunting_rifle", "Hunting Rifle", ShopItem.ItemType.Weapon, 1, 0, 0.3f, 0.4f, 0.33f);
+        ShopItemObj(shop, "sniper_rifle", "Sniper Rifle", ShopItem.ItemType.Weapon, 2, 4000, 0.5f, 0.6f, 0.66f);
+        ShopItemObj(shop, "heavy_rifle", "Heavy Rifle", ShopItem.ItemType.Weapon, 6, 12000, 0.8f, 0.9f, 1f);
+        ShopItemObj(shop, "coffee", "Coffee", ShopItem.ItemType.Booster, 3, 0, 0.3f, 0.3f, 0.33f);
+        ShopItemObj(shop, "energy_drink", "Energy Drink", ShopItem.ItemType.Booster, 4, 3000, 0.6f, 0.6f, 0.66f);
+        ShopItemObj(shop, "focus_pills", "Focus Pills", ShopItem.ItemType.Booster, 5, 8000, 0.9f, 0.8f, 1f);
+        shop.gameObject.AddComponent<WeaponShop3D>();
+
+        foreach (string weapon in new string[] { "hunting_rifle", "sniper_rifle", "heavy_rifle" })
+        {
+            Prefab("Prefabs/Weapon/" + weapon);
+            Prefab("Prefabs/Weapon/scopes/" + weapon, true).AddComponent<Image>();
+            Resources.Register("Prefabs/Weapon/animators/" + weapon, new RuntimeAnimatorController { name = weapon });
+        }
+    }
+
+    // ---------------------------------------------------------------- the Manager prefab
+
+    static void Option(Transform options, string name, string value)
+    {
+        Option o = Obj(name, options).AddComponent<Option>();
+        o.defaultValue = value;
+        o.value = value;
+    }
+
+    static Mission Mission(Transform spot, Mission.MissionType type)
+    {
+        Mission m = Obj("Mission", spot).AddComponent<Mission>();
+        m.missionType = type;
+        m.mMissionProgress = new MissionProgress();
+        return m;
+    }
+
+    static Spot Spot(Transform spots, string name, Vector3 pos, int killBonus, int reward, int stages)
+    {
+        Vector3 target = new Vector3(0f, GroundY(EdgeZ + 40f) + 10f, EdgeZ + 40f);
+        Spot s = Obj(name, spots, pos, Look(pos, target)).AddComponent<Spot>();
+        s.killBonus = killBonus;
+        s.missionReward = reward;
+        s.stages = stages;
+        return s;
+    }
+
+    static void BuildManagerPrefab()
+    {
+        GameObject manager = Prefab("Prefabs/Manager");
+        manager.AddComponent<Manager>();
+        Obj("AudioManager", manager.transform).AddComponent<AudioManager>();
+        Obj("BulletCamera", manager.transform).AddComponent<BulletCamera>();
+        Obj("Game", manager.transform).AddComponent<Game>();
+        Obj("BloodSplats", manager.transform).AddComponent<BloodSplats>();
+        Obj("VideoManager", manager.transform).AddComponent<VideoManager>();
+
+        Transform options = Obj("Options", manager.transform).transform;
+        options.gameObject.AddComponent<Options>();
+        Option(options, "key_fire", ((int)KeyCode.Mouse0).ToString());
+        Option(options, "key_aim", ((int)KeyCode.Mouse1).ToString());
+        Option(options, "key_focus", ((int)KeyCode.LeftShift).ToString());
+        Option(options, "key_skip", ((int)KeyCode.Space).ToString());
+        Option(options, "key_objectives", ((int)KeyCode.Tab).ToString());
+        Option(options, "mouse_sensivity", "5");
+        Option(options, "mouse_invert", "False");
+        Option(options, "audio_fx_volume", "1");
+        Option(options, "audio_music_volume", "0.8");
+        Option(options, "video_res_width", "0");
+        Option(options, "video_res_height", "0");
+        Option(options, "video_windowed", "false");
+        Option(options, "video_vsync", "true");
+        Option(options, "blood_enabled", "true");
+        Option(options, "video_quality", "2");
+        Option(options, "video_ssao", "3");
+        Option(options, "video_shadow_qual", "4");
+        Option(options, "video_pxl", "2");
+        Option(options, "video_tex_qual", "0");
+        Option(options, "video_aniso_tex", "1");
+        Option(options, "video_ssaa", "0");
+        Option(options, "video_bloom", "true");
+        Option(options, "video_terdetail_dst", "80");
+
+        Transform spots = Obj("Spots", manager.transform).transform;
+        spots.gameObject.AddComponent<Spots>();
+
+        Spot tower = Spot(spots, "Judges Tower", new Vector3(-45f, 12f, -600f), 100, 2000, 3);
+        Mission m = Mission(tower.transform, global::Mission.MissionType.Hit_Part);
+        m.hitPartName = "Head";
+        m.hitPartTimes = 2;
+        Mission(tower.transform, global::Mission.MissionType.Kill_in_row).inRowKillCount = 2;
+        Mission(tower.transform, global::Mission.MissionType.Reach_Distance).distanceToReach = 120;
+
+        Spot forest = Spot(spots, "Forest", new Vector3(90f, GroundY(EdgeZ + 120f) + 30f, EdgeZ + 120f), 200, 5000, 5);
+        Mission(forest.transform, global::Mission.MissionType.Kill_without_holdbreath).killWithoutHbCount = 3;
+        Mission(forest.transform, global::Mission.MissionType.Kill_with_1x_zoom).killWith1xZoomCount = 2;
+        m = Mission(forest.transform, global::Mission.MissionType.Hit_Part);
+        m.hitPartName = "Heart";
+        m.hitPartTimes = 1;
+    }
+
+    // ---------------------------------------------------------------- menu screens
+
+    static GameObject Screen(string name)
+    {
+        GameObject screen = Prefab("Prefabs/Menu/" + name, true);
+        screen.AddComponent<CanvasGroup>();
+        screen.AddComponent<CanvasFader>();
+        return screen;
+    }
+
+    static void BuildMenus()
+    {
+        GameObject main = Screen("Menu_Main");
+        main.AddComponent<Menu_Main>();
+        Button("Button_Start", main.transform, "START GAME");
+        Button("Button_Weapons", main.transform, "WEAPONS");
+        Button("Button_Leaderboards", main.transform, "LEADERBOARDS");
+        Label("leaderboards_info", main.transform, "Leaderboards are available when logged in to Steam").color = new Color(1f, 1f, 1f, 0f);
+
+        GameObject selection = Screen("Menu_SpotSelection");
+        selection.AddComponent<Menu_SpotSelection>();
+        Button("Button_Back", selection.transform, "BACK");
+        GameObject desc = UI("SpotDescRoot", selection.transform);
+        desc.AddComponent<CanvasGroup>().alpha = 0f;
+        desc.AddComponent<SpotDescription>();
+        Transform descTexts = UI("SpotDesc", desc.transform).transform;
+        foreach (string label in new string[] { "Name", "Distance", "Kill bonus", "Progress" })
+            Label(label, descTexts);
+        Transform buttons = UI("SpotButtons", selection.transform).transform;
+        foreach (string spot in new string[] { "Judges Tower", "Forest" })
+            UI(spot, buttons).AddComponent<Image>();
+
+        GameObject logo = Screen("Menu_Logo");
+        logo.AddComponent<Menu_Logo>();
+        UI("logo", logo.transform).AddComponent<Image>();
+    }
+
+    static void RegisterPrefabs()
+    {
+        BuildManagerPrefab();
+        BuildMenus();
+    }
+
+    // ---------------------------------------------------------------- scenes
+
+    static void BuildLoading()
+    {
+        Obj("PlayfabLogin").AddComponent<PlayfabLogin>();
+        Obj("LoadingScreen").AddComponent<LoadingScreen>();
+    }
+
+    static void BuildGame()
+    {
+        BuildEnvironment();
+        BuildCameras();
+        BuildShooter();
+        BuildMenuCanvas();
+        BuildShop();
+        Obj("MenuManager").AddComponent<MenuManager>();
+    }
+}

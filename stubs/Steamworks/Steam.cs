@@ -1,0 +1,123 @@
+// Stand-in for the Steam client and Steamworks.NET (SteamManager, SteamUser, SteamUserStats,
+// SteamFriends, callbacks). Nothing talks to Steam: the client "runs" unless GAME_STEAM=off (or
+// SteamManager.clientRunning is cleared), a session ticket is made up on this machine and its
+// response is queued to the registered handlers for a later frame, achievements are kept in memory,
+// and the persona name comes from GAME_STEAM_NAME. Written for this project.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class SteamManager : MonoBehaviour
+{
+    public static bool clientRunning = Environment.GetEnvironmentVariable("GAME_STEAM") != "off";
+    public static bool Initialized { get { return clientRunning; } }
+
+    static SteamManager()
+    {
+        EngineLoop.frameHooks.Add(Steamworks.SteamAPI.RunCallbacks);
+        EngineLoop.resetHooks.Add(Steamworks.SteamAPI.Reset);
+    }
+}
+
+namespace Steamworks
+{
+    public enum EResult { k_EResultOK = 1, k_EResultFail = 2, k_EResultNoConnection = 3 }
+
+    public struct HAuthTicket
+    {
+        public uint m_HAuthTicket;
+        public HAuthTicket(uint value) { m_HAuthTicket = value; }
+    }
+
+    public struct GetAuthSessionTicketResponse_t
+    {
+        public HAuthTicket m_hAuthTicket;
+        public EResult m_eResult;
+    }
+
+    public static class SteamAPI
+    {
+        internal static readonly List<Action> pending = new List<Action>();
+        internal static readonly Dictionary<Type, List<Delegate>> handlers = new Dictionary<Type, List<Delegate>>();
+
+        /// <summary>Delivers the queued callbacks; SteamManager runs it once a frame.</summary>
+        public static void RunCallbacks()
+        {
+            Action[] now = pending.ToArray();
+            pending.Clear();
+            foreach (Action a in now) a();
+        }
+
+        internal static void Dispatch<T>(T value)
+        {
+            List<Delegate> list;
+            if (!handlers.TryGetValue(typeof(T), out list)) return;
+            foreach (Delegate d in list.ToArray()) ((Callback<T>.DispatchDelegate)d)(value);
+        }
+
+        internal static void Reset()
+        {
+            pending.Clear();
+            handlers.Clear();
+            SteamUserStats.achievements.Clear();
+            SteamUser.ticketResult = EResult.k_EResultOK;
+            SteamUser.ticketAnswers = true;
+            SteamManager.clientRunning = Environment.GetEnvironmentVariable("GAME_STEAM") != "off";
+        }
+    }
+
+    public sealed class Callback<T>
+    {
+        public delegate void DispatchDelegate(T param);
+
+        public static Callback<T> Create(DispatchDelegate func)
+        {
+            List<Delegate> list;
+            if (!SteamAPI.handlers.TryGetValue(typeof(T), out list)) SteamAPI.handlers[typeof(T)] = list = new List<Delegate>();
+            list.Add(func);
+            return new Callback<T>();
+        }
+    }
+
+    public static class SteamUser
+    {
+        static uint sNextTicket = 1;
+        /// <summary>What the next ticket response says; a test may set another result.</summary>
+        public static EResult ticketResult = EResult.k_EResultOK;
+        /// <summary>Whether a ticket response comes at all; a test may clear it.</summary>
+        public static bool ticketAnswers = true;
+        public static readonly List<string> issuedTickets = new List<string>();
+
+        public static HAuthTicket GetAuthSessionTicket(byte[] pTicket, int cbMaxTicket, out uint pcbTicket)
+        {
+            HAuthTicket handle = new HAuthTicket(sNextTicket++);
+            byte[] ticket = Guid.NewGuid().ToByteArray();
+            pcbTicket = (uint)Math.Min(ticket.Length, cbMaxTicket);
+            Array.Copy(ticket, pTicket, pcbTicket);
+            issuedTickets.Add(BitConverter.ToString(ticket, 0, (int)pcbTicket).Replace("-", string.Empty));
+            if (ticketAnswers)
+            {
+                GetAuthSessionTicketResponse_t response = new GetAuthSessionTicketResponse_t { m_hAuthTicket = handle, m_eResult = ticketResult };
+                SteamAPI.pending.Add(() => SteamAPI.Dispatch(response));
+            }
+            return handle;
+        }
+    }
+
+    public static class SteamUserStats
+    {
+        public static readonly HashSet<string> achievements = new HashSet<string>();
+        public static int storeCount;
+        public static bool SetAchievement(string name) { achievements.Add(name); return true; }
+        public static bool StoreStats() { storeCount++; return true; }
+    }
+
+    public static class SteamFriends
+    {
+        public static string GetPersonaName()
+        {
+            string name = Environment.GetEnvironmentVariable("GAME_STEAM_NAME");
+            return string.IsNullOrEmpty(name) ? "Player" : name;
+        }
+    }
+}
