@@ -185,8 +185,11 @@ public static class Program
         return sb.ToString();
     }
 
+    /// <summary>Off the screen, or under a faded-out CanvasGroup.</summary>
     static bool Hidden(Transform t)
     {
+        Vector3 p = t.position;
+        if (p.x < 0f || p.y < 0f || p.x > UnityEngine.Screen.width || p.y > UnityEngine.Screen.height) return true;
         for (; t != null; t = t.parent)
         {
             CanvasGroup g = t.GetComponent<CanvasGroup>();

@@ -161,6 +161,8 @@ public static class Scene
     {
         Transform canvas = UI("MenuCanvas").transform;
         canvas.gameObject.AddComponent<Canvas>();
+        // A screen-space canvas: its children's positions are screen pixels, its centre mid-screen.
+        canvas.localPosition = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
 
         GameObject inGame = UI("InGameMenu", canvas);
         inGame.AddComponent<CanvasGroup>().alpha = 0f;
@@ -251,6 +253,127 @@ public static class Scene
             Prefab("Prefabs/Weapon/scopes/" + weapon, true).AddComponent<Image>();
             Resources.Register("Prefabs/Weapon/animators/" + weapon, new RuntimeAnimatorController { name = weapon });
         }
+    }
+
+    // ---------------------------------------------------------------- jumpers and effects
+
+    /// <summary>Where the baked run (Resources/Prefabs/BakedMotion/JumperMotion/flight) starts.</summary>
+    public static readonly Vector3 InRunStart = new Vector3(0f, GroundY(-723.5493f), -723.5493f);
+
+    public const int RagdollLayer = 8, JumperLayer = 9, SkeletonLayer = 11, SkiLayer = 12;
+
+    /// <summary>A ragdoll part: a kinematic body with a sphere collider on the ragdoll layer.</summary>
+    static Transform Bone(string name, Transform parent, Vector3 offset, float radius)
+    {
+        GameObject b = Obj(name, parent, offset, Quaternion.identity);
+        b.layer = RagdollLayer;
+        Rigidbody rb = b.AddComponent<Rigidbody>();
+        rb.isKinematic = true;
+        b.AddComponent<SphereCollider>().radius = radius;
+        return b.transform;
+    }
+
+    /// <summary>A skeleton layer part: a mesh whose material names bone or organs, with a collider.</summary>
+    static void Skel(string name, Transform parent, string material, float radius)
+    {
+        GameObject s = Obj(name, parent);
+        s.layer = SkeletonLayer;
+        s.AddComponent<MeshRenderer>().material = new Material(material);
+        s.AddComponent<SphereCollider>().radius = radius;
+    }
+
+    static void Limb(Transform parent, string side, float x)
+    {
+        Transform upper = Bone("upper_arm." + side, parent, new Vector3(x * 0.2f, 0.2f, 0f), 0.07f);
+        Transform forearm = Bone("forearm." + side, upper, new Vector3(x * 0.28f, 0f, 0f), 0.06f);
+        Obj("hand." + side, forearm, new Vector3(x * 0.25f, 0f, 0f), Quaternion.identity);
+        Skel("skel_upper_arm." + side, upper, "bone", 0.03f);
+        Skel("skel_forearm." + side, forearm, "bone", 0.03f);
+    }
+
+    static void Leg(Transform hips, string side, float x)
+    {
+        Transform thigh = Bone("thigh." + side, hips, new Vector3(x * 0.1f, -0.1f, 0f), 0.09f);
+        Transform shin = Bone("shin." + side, thigh, new Vector3(0f, -0.45f, 0f), 0.07f);
+        Transform foot = Obj("foot." + side, shin, new Vector3(0f, -0.4f, 0f), Quaternion.identity).transform;
+        Obj("ski_bone." + side, foot, new Vector3(0f, -0.05f, 0f), Quaternion.Euler(90f, 0f, 0f));
+        Skel("skel_thigh." + side, thigh, "bone", 0.04f);
+        Skel("skel_shin." + side, shin, "bone", 0.03f);
+    }
+
+    static void BuildJumperPrefab()
+    {
+        GameObject root = Prefab("Prefabs/Jumper/Jumper2");
+        root.transform.localPosition = InRunStart;
+        root.layer = JumperLayer;
+        Rigidbody rb = root.AddComponent<Rigidbody>();
+        rb.isKinematic = true;
+        SphereCollider sphere = root.AddComponent<SphereCollider>();
+        sphere.center = new Vector3(0f, 1f, 0f);
+        sphere.radius = 0.6f;
+        root.AddComponent<BakedAnimation>();
+        root.AddComponent<Jumper>();
+        Obj("camera1", root.transform, new Vector3(2f, 2f, -4f), Quaternion.Euler(10f, -20f, 0f));
+
+        GameObject model = Obj("jumper", root.transform);
+        model.AddComponent<Animator>().stateName = "Prepare_idle 0";
+        Transform armature = Obj("Armature.001", model.transform).transform;
+        Transform hips2 = Bone("hips.2", armature, new Vector3(0f, 1f, 0f), 0.14f);
+        Transform hips = Obj("hips", hips2).transform;
+        Transform spine = Bone("spine", hips, new Vector3(0f, 0.2f, 0f), 0.13f);
+        Transform ribs = Bone("ribs", spine, new Vector3(0f, 0.25f, 0f), 0.15f);
+        Transform neck = Bone("neck", ribs, new Vector3(0f, 0.25f, 0f), 0.06f);
+        Transform head = Bone("head", neck, new Vector3(0f, 0.15f, 0f), 0.11f);
+        Limb(ribs, "L", -1f);
+        Limb(ribs, "R", 1f);
+        Leg(hips2, "L", -1f);
+        Leg(hips2, "R", 1f);
+        Skel("skel_hips", hips2, "bone", 0.1f);
+        Skel("skel_spine", spine, "bone", 0.05f);
+        Skel("skel_ribs", ribs, "bone", 0.12f);
+        Skel("skel_neck", neck, "bone", 0.04f);
+        Skel("skel_head", head, "bone", 0.09f);
+        Skel("skel_brain", head, "organs", 0.06f);
+        Skel("skel_heart", ribs, "organs", 0.05f);
+        Skel("skel_lungs", ribs, "organs", 0.09f);
+        Skel("skel_liver", spine, "organs", 0.06f);
+        Skel("skel_kidneys", spine, "organs", 0.05f);
+        Skel("skel_spleen", spine, "organs", 0.04f);
+
+        SkinnedMeshRenderer skin = Obj("jumper", model.transform).AddComponent<SkinnedMeshRenderer>();
+        skin.materials = new Material[] { new Material("jumper_body"), new Material("suit") };
+        Obj("jumper_inside", model.transform).AddComponent<MeshRenderer>();
+
+        for (int i = 1; i <= 13; i++)
+        {
+            GameObject ski = Prefab("Prefabs/Jumper/ski/ski" + i);
+            ski.layer = SkiLayer;
+            ski.AddComponent<MeshRenderer>();
+        }
+    }
+
+    static void Effect(string path)
+    {
+        Prefab(path).AddComponent<ParticleSystem>();
+    }
+
+    static void BuildEffects()
+    {
+        foreach (string fx in new string[] { "Body_Hit_Blood", "SnowHit", "Bone_Break3", "Organs_break2" })
+            Effect("Prefabs/FX/Particles/" + fx);
+        Prefab("Prefabs/FX/Wounds/HitWound").AddComponent<MeshRenderer>();
+        for (int i = 0; i < 4; i++)
+            Obj("decal", Prefab("Prefabs/FX/BloodGround/Blood_Splat_" + i).transform).AddComponent<MeshRenderer>();
+
+        GameObject fly = Prefab("Prefabs/Points/PointsFly", true);
+        fly.AddComponent<Text>();
+        fly.AddComponent<PointsFly>();
+
+        GameObject meter = Prefab("Prefabs/DstMeter/DstMeter");
+        meter.AddComponent<DistanceMeter>();
+        Label("Text", Obj("Canvas", meter.transform).transform);
+        Obj("leftQuad", meter.transform, new Vector3(-0.5f, 0f, 0f), Quaternion.identity).AddComponent<MeshRenderer>();
+        Obj("rightQuad", meter.transform, new Vector3(0.5f, 0f, 0f), Quaternion.identity).AddComponent<MeshRenderer>();
     }
 
     // ---------------------------------------------------------------- the Manager prefab
@@ -375,6 +498,8 @@ public static class Scene
     {
         BuildManagerPrefab();
         BuildMenus();
+        BuildJumperPrefab();
+        BuildEffects();
     }
 
     // ---------------------------------------------------------------- scenes
