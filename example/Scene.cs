@@ -116,6 +116,9 @@ public static class Scene
         GameObject outrun = Obj("Terrain", env, new Vector3(0f, outY - 1f, EdgeZ + HillLength + 100f), Quaternion.identity);
         outrun.AddComponent<BoxCollider>().size = new Vector3(200f, 2f, 200f);
 
+        GameObject lift = Obj("Ski_Lift", env, new Vector3(35f, GroundY(EdgeZ + 90f) + 8f, EdgeZ + 90f), Quaternion.identity);
+        lift.AddComponent<Ski_Lift>();
+
         Obj("crowd_all", env, new Vector3(40f, GroundY(EdgeZ + HillLength), EdgeZ + HillLength + 20f), Quaternion.identity);
     }
 
@@ -352,6 +355,20 @@ public static class Scene
         }
     }
 
+    static void BuildChairHookPrefab()
+    {
+        GameObject hook = Prefab("Prefabs/Misc/chair_hook");
+        hook.AddComponent<Animator>();
+        hook.AddComponent<Chair_Hook>();
+        Obj("hook", hook.transform).AddComponent<Rigidbody>().isKinematic = true;
+        GameObject chair = Obj("chair", Obj("target_wagonik.001", hook.transform).transform, new Vector3(0f, -2f, 0f), Quaternion.identity);
+        chair.AddComponent<Rigidbody>();
+        chair.AddComponent<ConfigurableJoint>();
+        BoxCollider col = Obj("chair_col", chair.transform).AddComponent<BoxCollider>();
+        col.size = new Vector3(1.5f, 1f, 1f);
+        col.isTrigger = true;
+    }
+
     static void Effect(string path)
     {
         Prefab(path).AddComponent<ParticleSystem>();
@@ -500,6 +517,7 @@ public static class Scene
         BuildMenus();
         BuildJumperPrefab();
         BuildEffects();
+        BuildChairHookPrefab();
     }
 
     // ---------------------------------------------------------------- scenes

@@ -38,6 +38,7 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         Assert.Empty(EngineLoop.exceptions);
+        Debug.sink = System.Console.WriteLine;
         EngineLoop.Reset();
         Directory.Delete(DataDir, true);
     }

@@ -143,6 +143,8 @@ namespace UnityEngine
         }
         public void AddForceAtPosition(Vector3 f, Vector3 pos, ForceMode mode = ForceMode.Force) { AddForce(f, mode); }
 
+        internal void ClearForce() { mForce = Vector3.zero; }
+
         internal bool Held { get { return isKinematic || GetComponent<ConfigurableJoint>() != null; } }
 
         internal void Integrate(float dt, Vector3 start)
@@ -254,7 +256,8 @@ namespace UnityEngine
             {
                 if (!go.activeInHierarchy) continue;
                 Rigidbody rb = go.GetComponent<Rigidbody>();
-                if (rb != null && !rb.Held) bodies.Add(rb);
+                if (rb == null) continue;
+                if (rb.Held) rb.ClearForce(); else bodies.Add(rb);
             }
             List<Vector3> starts = new List<Vector3>();
             foreach (Rigidbody rb in bodies) starts.Add(rb.position);
