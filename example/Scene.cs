@@ -506,6 +506,22 @@ public static class Scene
         foreach (string spot in new string[] { "Judges Tower", "Forest" })
             UI(spot, buttons).AddComponent<Image>();
 
+        GameObject shop = Screen("Menu_Weapon");
+        shop.AddComponent<Menu_Weapon>();
+        Label("ItemName", shop.transform);
+        Label("CurrentCash", shop.transform);
+        Transform stats = UI("Weapon_stats", shop.transform).transform;
+        for (int i = 1; i <= 3; i++)
+        {
+            Label("Stat" + i, stats);
+            UI("stat_level", UI("stat" + i + "_bcg", stats).transform).AddComponent<Image>();
+        }
+        Button("Buy_Equip_Button", stats, "");
+        Button("Button_arrow_left", shop.transform, "<");
+        Button("Button_arrow_right", shop.transform, ">");
+        Button("Button_Back", shop.transform, "BACK");
+        UI("Image", shop.transform).AddComponent<Image>();
+
         GameObject logo = Screen("Menu_Logo");
         logo.AddComponent<Menu_Logo>();
         UI("logo", logo.transform).AddComponent<Image>();

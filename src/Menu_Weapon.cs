@@ -264,15 +264,14 @@ public class Menu_Weapon : MonoBehaviour {
 
     /// <summary>
     /// Ease-out count-down over one second of real time: at t = 0.5, tt = 0.75, so 1000 to 400
-    /// shows 550. t can pass 1 on the last frame, where tt drops below 1 and the final text may
-    /// stop short of targetCash.
+    /// shows 550. t stops at 1, so the final text is targetCash.
     /// </summary>
     private IEnumerator DecreaseCash(int previous, int targetCash)
     {
         int currentCash = 0;
         float t = 0f, tt = 0f;
         while (t < 1f) {
-            t += Time.unscaledDeltaTime;
+            t = Mathf.Min(t + Time.unscaledDeltaTime, 1f);
             tt = t * (2f - t);
             currentCash = (int)Mathf.Lerp ((float)previous, (float)targetCash, tt);
             mCurrentCash.text = currentCash + " $"; 

@@ -64,13 +64,13 @@ public class Points : MonoBehaviour {
 
     void Update()
     {
-        if (mPointsCurrentDisplay < mPoints)
+        if (mPointsCurrentDisplay != mPoints)
         {
-            // The displayed value steps up by 5 per frame until it reaches or passes mPoints. It
-            // never counts down, so DecreasePoints does not lower it.
+            // The displayed value steps by 5 per frame toward mPoints, up after a gain and down
+            // after DecreasePoints, and stops on it.
             if (Time.unscaledTime > mLastPointChangeTime + mPointsChangeSpeed)
             {
-                mPointsCurrentDisplay += 5;
+                mPointsCurrentDisplay = (int)Mathf.MoveTowards(mPointsCurrentDisplay, mPoints, 5f);
 					mText.text = mPointsCurrentDisplay.ToString()+" $";
             }
         }

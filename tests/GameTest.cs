@@ -33,6 +33,14 @@ public abstract class GameTest : IDisposable
         return output;
     }
 
+    /// <summary>From the main menu into the spot, as a player clicks it.</summary>
+    protected static Spot PlaySpot(string name)
+    {
+        Run("click MenuCanvas/Menu_Main OnStartGamePressed", "wait 0.5",
+            "click MenuCanvas/Menu_SpotSelection OnSpotSelected \"" + name + "\"", "wait 0.6");
+        return Manager.spots.GetCurrentSpot();
+    }
+
     protected static T Find<T>(string path) { return GameObject.Find(path).GetComponent<T>(); }
 
     public void Dispose()

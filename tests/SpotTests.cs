@@ -3,14 +3,6 @@ using Xunit;
 
 public class SpotTests : GameTest
 {
-    /// <summary>From the main menu into the spot, as a player clicks it.</summary>
-    protected static Spot PlaySpot(string name)
-    {
-        Run("click MenuCanvas/Menu_Main OnStartGamePressed", "wait 0.5",
-            "click MenuCanvas/Menu_SpotSelection OnSpotSelected \"" + name + "\"", "wait 0.6");
-        return Manager.spots.GetCurrentSpot();
-    }
-
     [Fact]
     public void ASpotPlayedWithoutShootingEndsBackAtTheSpotSelection()
     {
