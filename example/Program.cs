@@ -69,6 +69,9 @@ public static class Program
                 case "scroll":
                     Call(words[1], words[2], new PointerEventData { scrollDelta = new Vector2(0f, F(words[3])) });
                     break;
+                case "set":
+                    Set(words[1], words[2]);
+                    break;
                 case "key":
                     Input.Press(Key(words[1]));
                     break;
@@ -157,6 +160,21 @@ public static class Program
             }
         }
         if (!called) throw new ArgumentException("no public method " + method + " on " + path);
+    }
+
+    /// <summary>What the player's mouse does to a slider, toggle, input field or dropdown: sets its
+    /// value, then runs the handler that the scene wires to its change event.</summary>
+    static void Set(string path, string value)
+    {
+        GameObject go = GameObject.Find(path);
+        if (go == null) throw new ArgumentException("no active object " + path);
+        if (go.GetComponent<Slider>() != null) go.GetComponent<Slider>().value = F(value);
+        else if (go.GetComponent<Toggle>() != null) go.GetComponent<Toggle>().isOn = bool.Parse(value);
+        else if (go.GetComponent<InputField>() != null) go.GetComponent<InputField>().text = value;
+        else if (go.GetComponent<Dropdown>() != null) go.GetComponent<Dropdown>().value = int.Parse(value);
+        else throw new ArgumentException(path + " is not a control");
+        foreach (KeyValuePair<string, string> h in Scene.ControlHandlers)
+            if (path.EndsWith("/" + h.Key)) Call(path.Substring(0, path.Length - h.Key.Length - 1), h.Value, null);
     }
 
     static object Convert(object argument, Type type)

@@ -484,8 +484,102 @@ public static class Scene
         return screen;
     }
 
+    static Slider Slider(string name, Transform parent, float min, float max)
+    {
+        Slider slider = UI(name, parent).AddComponent<Slider>();
+        slider.minValue = min;
+        slider.maxValue = max;
+        return slider;
+    }
+
+    static void KeyLine(Transform list, string action, string label)
+    {
+        GameObject line = UI(action, list);
+        line.AddComponent<Image>().color = new Color(1f, 1f, 1f, 0f);
+        line.AddComponent<Keyboard_Key_Line>().actionName = action;
+        Label("Text", line.transform, label);
+        Label("Text 2", line.transform);
+    }
+
+    static void BuildOptionsScreen()
+    {
+        GameObject options = Prefab("Prefabs/Menu/Options", true);
+        options.AddComponent<CanvasGroup>();
+        options.AddComponent<Menu_Options>();
+        Transform tabs = UI("tabs", options.transform).transform;
+        foreach (string tab in new string[] { "Keyboard", "Mouse", "Audio", "Video" })
+            Button(tab + "_tab", tabs, tab.ToUpper());
+        Button("Button_Apply", options.transform, "APPLY");
+        Button("Button_Cancel", options.transform, "CANCEL");
+        Button("Button_OK", options.transform, "OK");
+
+        Transform keyboard = UI("Sec_Keyboard", options.transform).transform;
+        Transform keysList = UI("KeysList", keyboard).transform;
+        Transform list = UI("List", UI("Mask", keysList).transform).transform;
+        KeyLine(list, "key_fire", "Fire");
+        KeyLine(list, "key_aim", "Aim");
+        KeyLine(list, "key_focus", "Focus");
+        KeyLine(list, "key_skip", "Skip");
+        KeyLine(list, "key_objectives", "Objectives");
+        Slider("Slider", keysList, 0f, 1f);
+        Button("Button_key_default", keyboard, "Default");
+        Button("Button_key_change", keyboard, "Change");
+
+        Transform mouse = UI("Sec_Mouse", options.transform).transform;
+        Label("sensitivity_label", mouse, "Sensitivity");
+        Slider("Slider", mouse, 1f, 10f);
+        UI("InputField", mouse).AddComponent<InputField>();
+        Label("invert_label", mouse, "Invert Vertically");
+        UI("Toggle", mouse).AddComponent<Toggle>();
+
+        Transform audio = UI("Sec_Audio", options.transform).transform;
+        Label("fx_volume_label", audio, "Volume");
+        Slider("Slider_fx", audio, 0f, 1f);
+        Slider("Slider_music", audio, 0f, 1f);
+
+        Transform video = UI("Sec_Video", options.transform).transform;
+        Transform basic = UI("basic", video).transform;
+        Label("monitor_name", basic, "Display");
+        UI("monitor_list", basic).AddComponent<Dropdown>();
+        Label("res_name", basic, "Resolution");
+        Slider("res_slider", basic, 0f, 1f);
+        Label("res_label", basic);
+        UI("wind_toggle", basic).AddComponent<Toggle>();
+        Label("vs_name", basic, "Vertical Sync.");
+        UI("vs_toggle", basic).AddComponent<Toggle>();
+        UI("blood_toggle", basic).AddComponent<Toggle>();
+        Label("quality_name", basic, "Quality");
+        Slider("quality_slider", basic, 0f, 4f);
+        Label("quality_label", basic);
+        Transform advanced = UI("advanced", video).transform;
+        advanced.gameObject.SetActive(false);
+        Slider("pxl_slider", advanced, 0f, 7f);
+        Label("pxl_label", advanced);
+    }
+
+    /// <summary>What each control's change event calls on its screen, as the scene wires it: the
+    /// control's path under the screen, and the method.</summary>
+    public static readonly Dictionary<string, string> ControlHandlers = new Dictionary<string, string>
+    {
+        { "Sec_Keyboard/KeysList/Slider", "ScrollKeysSlider" },
+        { "Sec_Mouse/Slider", "OnMouseSensivitySlider" },
+        { "Sec_Mouse/InputField", "OnMouseSensivityInput" },
+        { "Sec_Mouse/Toggle", "OnMouseInverToggle" },
+        { "Sec_Audio/Slider_fx", "OnFXVolumeSlider" },
+        { "Sec_Audio/Slider_music", "OnMusicVolumeSlider" },
+        { "Sec_Video/basic/res_slider", "OnResolutionSlider" },
+        { "Sec_Video/basic/wind_toggle", "OnWindowedModeToggle" },
+        { "Sec_Video/basic/vs_toggle", "OnVSyncToggle" },
+        { "Sec_Video/basic/blood_toggle", "OnBloodToggle" },
+        { "Sec_Video/basic/quality_slider", "OnVideoQualitySlider" },
+        { "Sec_Video/advanced/pxl_slider", "OnPxLightSlider" },
+        { "Board/Slider", "OnSliderChanged" },
+    };
+
     static void BuildMenus()
     {
+        BuildOptionsScreen();
+
         GameObject main = Screen("Menu_Main");
         main.AddComponent<Menu_Main>();
         Button("Button_Start", main.transform, "START GAME");

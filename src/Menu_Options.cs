@@ -405,11 +405,10 @@ public class Menu_Options:MonoBehaviour
 		mResolutionSlider.maxValue = Screen.resolutions.Length - 1;
 		mResolutionSlider.value = GetCurrentResolutionIndex();
 		mVideoResolutionValue.text = Screen.resolutions[(int)mResolutionSlider.value].width.ToString() +" x "+ Screen.resolutions[(int)mResolutionSlider.value].height.ToString();
-		// Toggles are only switched on here, never off, so a reload after one was turned on keeps
-		// it on even when the stored value is "false".
-		if(Manager.options.GetValue("video_windowed") == "true")	mWindowedMode.isOn = true;
-		if(Manager.options.GetValue("video_vsync") == "true")	mVSync.isOn = true;
-		if(Manager.options.GetValue("blood_enabled") == "true")	mBlood.isOn = true;
+		// Each toggle is set from its stored value, so a reload drops an unapplied change.
+		mWindowedMode.isOn = Manager.options.GetValue("video_windowed") == "true";
+		mVSync.isOn = Manager.options.GetValue("video_vsync") == "true";
+		mBlood.isOn = Manager.options.GetValue("blood_enabled") == "true";
 
 		mVideoQualitySlider.value = (float)int.Parse(Manager.options.GetValue("video_quality"));
 		switch((int)mVideoQualitySlider.value)
@@ -441,6 +440,9 @@ public class Menu_Options:MonoBehaviour
 		mBlood = transform.Find("Sec_Video/basic/blood_toggle").GetComponent<Toggle>();
 		mVideoQualitySlider = transform.Find("Sec_Video/basic/quality_slider").GetComponent<Slider>();
 		mVideoQualityValue = transform.Find("Sec_Video/basic/quality_label").GetComponent<Text>();
+		mAdvanced = transform.Find("Sec_Video/advanced").gameObject;
+		mPxLCountSlider = transform.Find("Sec_Video/advanced/pxl_slider").GetComponent<Slider>();
+		mPxLCountValue = transform.Find("Sec_Video/advanced/pxl_label").GetComponent<Text>();
 
 		mPreviousMonitor = PlayerPrefs.GetInt("UnitySelectMonitor");
 
