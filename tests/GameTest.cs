@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -39,6 +40,66 @@ public abstract class GameTest : IDisposable
         Run("click MenuCanvas/Menu_Main OnStartGamePressed", "wait 0.5",
             "click MenuCanvas/Menu_SpotSelection OnSpotSelected \"" + name + "\"", "wait 0.6");
         return Manager.spots.GetCurrentSpot();
+    }
+
+    static float Yaw(Vector3 d) { return (float)Math.Atan2(d.x, d.z) * Mathf.Rad2Deg; }
+    static float Pitch(Vector3 d) { return -(float)Math.Asin(Mathf.Clamp(d.y, -1f, 1f)) * Mathf.Rad2Deg; }
+    static float Delta(float from, float to) { return (float)(Math.IEEERemainder(to - from, 360.0)); }
+
+    /// <summary>The direction the next frame's shot takes: Shooter.Update turns the body and arms
+    /// toward their target angles before it fires, with the sway and recoil of this frame.</summary>
+    protected static Vector3 NextShotDirection()
+    {
+        Transform body = GameObject.Find("Shooter/Body").transform;
+        Transform arms = body.Find("Arms");
+        Transform armsMove = arms.Find("ArmsMove");
+        float a = Time.unscaledDeltaTime * Time.timeScale * 20f;
+        float yaw = (float)typeof(Shooter).GetField("mTargetYawAngle", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Manager.shooter);
+        Quaternion b = Quaternion.Slerp(body.rotation, Quaternion.Euler(0f, yaw, 0f), a);
+        Quaternion p = Quaternion.Slerp(arms.localRotation, Quaternion.Euler(Manager.shooter.MTargetPitchAngle, 0f, 0f), a);
+        return b * p * armsMove.localRotation * armsMove.Find("WeaponCamera").localRotation * Vector3.forward;
+    }
+
+    /// <summary>Whether the next frame's shot would hit that object first.</summary>
+    protected static bool OnTarget(Func<GameObject, bool> isTarget)
+    {
+        RaycastHit hit;
+        return Physics.Raycast(Manager.shooter.MWorldPos.position, NextShotDirection(), out hit, 1000f, ~(1 << 9 | 1 << 12 | 1 << 13))
+            && isTarget(hit.collider.gameObject);
+    }
+
+    /// <summary>One frame of the player's mouse turning the aim toward point, leading it by its
+    /// motion since the last frame.</summary>
+    protected static void SteerTowards(Vector3 point, Vector3 motion)
+    {
+        Vector3 want = (point + motion * 0.67f - Manager.shooter.MWorldPos.position).normalized;
+        Vector3 have = NextShotDirection();
+        float sens = Mathf.Lerp(0.3f, 6f, Mathf.InverseLerp(1f, 10f, float.Parse(Manager.options.GetValue("mouse_sensivity"))));
+        float k = sens * Mathf.Lerp(1f, 0.09f, Mathf.InverseLerp(70f, 15f, Manager.camera.fieldOfView));
+        Input.SetAxis("Mouse X", Delta(Yaw(have), Yaw(want)) / k);
+        Input.SetAxis("Mouse Y", -(Pitch(want) - Pitch(have)) / k);
+    }
+
+    /// <summary>Aims with the mouse at a part of the target and fires with the fire key once the
+    /// shot would hit the target; true when a shot was fired on target.</summary>
+    protected static bool AimAndFire(Func<Transform> part, Func<GameObject, bool> isTarget, float timeout = 10f)
+    {
+        float end = Time.unscaledTime + timeout;
+        Vector3 last = part().position;
+        while (Time.unscaledTime < end)
+        {
+            Vector3 now = part().position;
+            if (OnTarget(isTarget))
+            {
+                Input.Press(Manager.options.GetKeyBinding("key_fire"));
+                Program.Frame();
+                return true;
+            }
+            SteerTowards(now, now - last);
+            last = now;
+            Program.Frame();
+        }
+        return false;
     }
 
     protected static T Find<T>(string path) { return GameObject.Find(path).GetComponent<T>(); }

@@ -208,13 +208,21 @@ namespace UnityEngine
             {
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 if (solidOnly && c.isTrigger) continue;
-                if (ignoreRoot != null && c.transform.root == ignoreRoot) continue;
+                if (ignoreRoot != null && AttachedBodyRoot(c) == ignoreRoot) continue;
                 Vector3 n;
                 float d = c.Intersect(origin, dir, out n);
                 if (d < 0f || d > maxDistance) continue;
                 hits.Add(new RaycastHit { point = origin + dir * d, normal = n, distance = d, collider = c });
             }
             return hits;
+        }
+
+        /// <summary>The root of the body a collider moves with, or null for a static collider.</summary>
+        static Transform AttachedBodyRoot(Collider c)
+        {
+            for (Transform t = c.transform; t != null; t = t.parent)
+                if (t.GetComponent<Rigidbody>() != null) return t.root;
+            return null;
         }
 
         static bool Nearest(List<RaycastHit> hits, out RaycastHit hit)

@@ -1,0 +1,130 @@
+using UnityEngine;
+using Xunit;
+
+public class ShootingTests : GameTest
+{
+    /// <summary>Into a spot whose first round is a double run, in first-person view.</summary>
+    static Spot PlayDoubleRun(string spotName)
+    {
+        for (int i = 0; i < 8; i++) Random.forcedValues.Enqueue(0.2f);
+        Spot spot = PlaySpot(spotName);
+        Random.forcedValues.Clear();
+        Run("key Space", "wait 1");
+        return spot;
+    }
+
+    static bool PartOf(GameObject go, Jumper j)
+    {
+        return go.transform.root == j.transform && go.GetComponent<Rigidbody>() != null;
+    }
+
+    [Fact]
+    public void TheFireKeyKillsAJumperInFlightAndPaysTheKillBonus()
+    {
+        PlayerPrefs.SetInt("csh", 50);
+        Start();
+        Spot spot = PlayDoubleRun("Judges Tower");
+        Jumper first = Find<Jumper>("Jumper");
+        Assert.False(first.MLastJumperInSet);
+        Run("hold Mouse1", "wait 0.3");
+        while (first.MBeforeJump) Program.Frame();
+        Run("wait 1");
+
+        Transform hips = first.transform.Find("jumper/Armature.001/hips.2");
+        Assert.True(AimAndFire(() => hips, go => PartOf(go, first)));
+
+        Assert.False(first.IsAlive());
+        Assert.Equal(1, spot.hitCount);
+        Assert.Equal(1, spot.mJumpersKilledInRound);
+        Assert.Equal("HIT", Find<UnityEngine.UI.Text>("MenuCanvas/MultiRun").text);
+        Assert.Equal(150, Manager.points.GetPoints());
+        Assert.Equal(150, PlayerPrefs.GetInt("csh"));
+        Assert.NotNull(GameObject.Find("MenuCanvas/Points/PointsFly(Clone)"));
+        Assert.Equal("Hit in a row: 1/2", Find<UnityEngine.UI.Text>("MenuCanvas/Objectives/missions_group/mission1").text);
+        Run("wait 1");
+        Assert.Equal("150 $", Find<UnityEngine.UI.Text>("MenuCanvas/Points").text);
+    }
+
+    [Fact]
+    public void TheWeaponFiresOncePerItsInterval()
+    {
+        Start();
+        PlayDoubleRun("Forest");
+        Animator weapon = Find<Animator>("Shooter/Body/Arms/ArmsMove/Weapon");
+        Run("key Mouse0");
+        Assert.DoesNotContain("fire", weapon.triggers);
+        Run("hold Mouse1", "wait 0.3", "key Mouse0");
+        Assert.Contains("fire", weapon.triggers);
+
+        // The hunting rifle's rate of fire 0.3 gives an interval of 1.055 s.
+        weapon.triggers.Clear();
+        Run("wait 0.8", "key Mouse0");
+        Assert.DoesNotContain("fire", weapon.triggers);
+        Run("wait 0.3", "key Mouse0");
+        Assert.Contains("fire", weapon.triggers);
+    }
+
+    [Fact]
+    public void AnEmptyBreathBarRefusesFocusUntilItIsFull()
+    {
+        Start();
+        PlayDoubleRun("Forest");
+        Run("hold Mouse1", "wait 0.3", "hold LeftShift", "wait 0.8");
+        Assert.True(Manager.shooter.MHoldBreathEnabled);
+        Assert.InRange(Time.timeScale, 0.3f, 0.5f);
+
+        // The coffee's focus duration 0.3 empties the bar in 1.5 s.
+        Run("wait 1");
+        Assert.True(Manager.holdBreath.MEmptyPunishment);
+        Assert.False(Manager.shooter.MHoldBreathEnabled);
+        Run("release LeftShift", "wait 1", "hold LeftShift", "wait 0.2");
+        Assert.False(Manager.shooter.MHoldBreathEnabled);
+        Assert.Equal(1f, Time.timeScale);
+
+        // Its recharge 0.3 fills it in 7.6 s.
+        Run("release LeftShift", "wait 7", "hold LeftShift", "wait 0.2");
+        Assert.False(Manager.holdBreath.MEmptyPunishment);
+        Assert.True(Manager.shooter.MHoldBreathEnabled);
+    }
+
+    [Fact]
+    public void AJumperShotBeforeTakeOffIsAFailShot()
+    {
+        PlayerPrefs.SetInt("csh", 50);
+        Start();
+        Spot spot = PlayDoubleRun("Judges Tower");
+        Jumper first = Find<Jumper>("Jumper");
+        Run("hold Mouse1", "wait 0.3");
+        Transform hips = first.transform.Find("jumper/Armature.001/hips.2");
+        Assert.True(AimAndFire(() => hips, go => PartOf(go, first), 3f));
+
+        Assert.True(first.MBeforeJump);
+        Assert.False(first.IsAlive());
+        Assert.Equal(1, spot.hitCount);
+        Assert.Equal(0, spot.mJumpersKilledInRound);
+        Assert.Equal("FAIL SHOT", Find<UnityEngine.UI.Text>("MenuCanvas/MultiRun").text);
+        Assert.Equal(50, Manager.points.GetPoints());
+        Assert.Equal("Hit in a row: 0/2", Find<UnityEngine.UI.Text>("MenuCanvas/Objectives/missions_group/mission1").text);
+    }
+
+    [Fact]
+    public void AShotAtASkiLiftChairFreesIt()
+    {
+        Start();
+        PlayDoubleRun("Judges Tower");
+        Run("hold Mouse1", "wait 0.3");
+        Transform chair = GameObject.Find("Enviroment/Ski_Lift/chair").transform;
+        Assert.True(AimAndFire(() => chair, go => go.name == "chair_col" && go.transform.parent == chair, 3f));
+
+        Assert.Null(chair.GetComponent<ConfigurableJoint>());
+        Assert.False(chair.Find("chair_col").GetComponent<BoxCollider>().isTrigger);
+        Assert.Equal(1, PlayerPrefs.GetInt("destroyed_chairs"));
+        float height = chair.position.y;
+        Run("wait 1");
+        Assert.True(chair.position.y < height - 1f);
+        int held = 0;
+        foreach (Transform t in GameObject.Find("Enviroment/Ski_Lift").transform)
+            if (t.GetComponent<ConfigurableJoint>() != null) held++;
+        Assert.Equal(19, held);
+    }
+}
