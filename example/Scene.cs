@@ -239,6 +239,24 @@ public static class Scene
         }
     }
 
+    /// <summary>The bullet of the bullet camera; its animation's cam_1..cam_5 clips slow time down
+    /// through BulletAnimReceiver a second into the flight.</summary>
+    static void BuildBulletPrefab(string weapon)
+    {
+        GameObject bullet = Prefab("Prefabs/Bullet/" + weapon);
+        bullet.AddComponent<Rigidbody>().isKinematic = true;
+        bullet.AddComponent<Bullet>();
+        GameObject animated = Obj("bullet", bullet.transform);
+        Animator anim = animated.AddComponent<Animator>();
+        for (int i = 1; i <= 5; i++)
+            anim.events.Add(new UnityEngine.AnimationEvent { stateName = "cam_" + i, time = 1f, functionName = "ChangeTimescale" });
+        animated.AddComponent<BulletAnimReceiver>();
+        Transform root = Obj("Root_bone", animated.transform).transform;
+        Obj("bullet", Obj("Bullet_bone", root).transform).AddComponent<MeshRenderer>();
+        Transform arm = Obj("camera_arm", root).transform;
+        Obj("camera_pos", Obj("camera_arm.001", arm, new Vector3(0f, 0.3f, -0.6f), Quaternion.identity).transform);
+    }
+
     static void BuildShop()
     {
         Transform shop = Obj("WeaponShop3D", null, new Vector3(0f, -500f, 0f), Quaternion.identity).transform;
@@ -252,6 +270,7 @@ public static class Scene
 
         foreach (string weapon in new string[] { "hunting_rifle", "sniper_rifle", "heavy_rifle" })
         {
+            BuildBulletPrefab(weapon);
             Prefab("Prefabs/Weapon/" + weapon);
             Prefab("Prefabs/Weapon/scopes/" + weapon, true).AddComponent<Image>();
             Resources.Register("Prefabs/Weapon/animators/" + weapon, new RuntimeAnimatorController { name = weapon });
@@ -272,6 +291,7 @@ public static class Scene
         b.layer = RagdollLayer;
         Rigidbody rb = b.AddComponent<Rigidbody>();
         rb.isKinematic = true;
+        rb.useGravity = false;
         b.AddComponent<SphereCollider>().radius = radius;
         return b.transform;
     }

@@ -21,6 +21,7 @@ public class BulletAnimReceiver : MonoBehaviour
 
     public void ChangeTimescale()
     {
+        StartCoroutine(SlowDownTime());
     }
 
     /// <summary>

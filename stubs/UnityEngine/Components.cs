@@ -32,6 +32,15 @@ namespace UnityEngine
         public bool IsName(string name) { return stateName == name; }
     }
 
+    /// <summary>An event of an animation clip: the clip's state is entered by the trigger of that
+    /// name, and after time seconds of it the function is sent to the animated object.</summary>
+    public class AnimationEvent
+    {
+        public string stateName;
+        public float time;
+        public string functionName;
+    }
+
     public class Animator : Behaviour
     {
         public float speed = 1f;
@@ -39,8 +48,34 @@ namespace UnityEngine
         [NonSerialized] public HashSet<string> triggers = new HashSet<string>();
         public string stateName = "";
         public float stateTime;
+        /// <summary>The clips' events (host part); nothing else of a clip is played.</summary>
+        public List<AnimationEvent> events = new List<AnimationEvent>();
+        [NonSerialized] List<AnimationEvent> mPending = new List<AnimationEvent>();
+        [NonSerialized] float mClipTime;
 
-        public void SetTrigger(string name) { triggers.Add(name); }
+        public void SetTrigger(string name)
+        {
+            triggers.Add(name);
+            foreach (AnimationEvent e in events)
+            {
+                if (e.stateName != name) continue;
+                if (mPending.Count == 0) mClipTime = 0f;
+                mPending.Add(e);
+            }
+        }
+
+        void Update()
+        {
+            if (mPending.Count == 0) return;
+            mClipTime += Time.deltaTime * speed;
+            foreach (AnimationEvent e in mPending.ToArray())
+            {
+                if (mClipTime < e.time) continue;
+                mPending.Remove(e);
+                gameObject.SendMessage(e.functionName);
+            }
+        }
+
         public void ResetTrigger(string name) { triggers.Remove(name); }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {
@@ -49,7 +84,7 @@ namespace UnityEngine
         public bool IsInTransition(int layer) { return false; }
         public void Play(int stateHash, int layer, float normalizedTime) { stateTime = normalizedTime; }
         public void Play(string state) { stateName = state; stateTime = 0f; }
-        public void Stop() { }
+        public void Stop() { mPending.Clear(); }
     }
 
     public class AudioSource : Behaviour

@@ -131,6 +131,20 @@ namespace UnityEngine
             return c;
         }
 
+        /// <summary>Calls the named method on every behaviour of this object that has it.</summary>
+        public void SendMessage(string method)
+        {
+            foreach (Component c in components.ToArray())
+            {
+                MethodInfo m = c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                if (c is MonoBehaviour && m != null)
+                {
+                    try { m.Invoke(c, null); }
+                    catch (TargetInvocationException e) { EngineLoop.Report(e.InnerException); }
+                }
+            }
+        }
+
         public static GameObject Find(string path)
         {
             string[] parts = path.TrimStart('/').Split('/');

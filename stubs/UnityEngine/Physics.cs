@@ -55,7 +55,8 @@ namespace UnityEngine
             Vector3 oc = origin - c;
             float b = Vector3.Dot(oc, dir);
             float cc = oc.sqrMagnitude - r * r;
-            if (cc <= 0f) { normal = -dir; return 0f; }
+            // As in the engine, a ray that starts inside a collider does not hit it.
+            if (cc <= 0f) return -1f;
             float disc = b * b - cc;
             if (disc < 0f) return -1f;
             float t = -b - (float)Math.Sqrt(disc);
@@ -105,7 +106,7 @@ namespace UnityEngine
                 if (tMin > tMax) return -1f;
             }
             if (tMax < 0f) return -1f;
-            if (tMin < 0f) { normal = -dir; return 0f; }
+            if (tMin < 0f) return -1f;
             Vector3 n = axis == 0 ? new Vector3(sign, 0, 0) : (axis == 1 ? new Vector3(0, sign, 0) : new Vector3(0, 0, sign));
             normal = rot * n;
             return tMin;

@@ -1,0 +1,84 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class BulletCameraTests : GameTest
+{
+    static Spot PlaySingleRun(string spotName)
+    {
+        for (int i = 0; i < 8; i++) Random.forcedValues.Enqueue(0.5f);
+        Spot spot = PlaySpot(spotName);
+        Random.forcedValues.Clear();
+        Run("key Space", "wait 1", "hold Mouse1", "wait 0.3");
+        return spot;
+    }
+
+    static bool PartOf(GameObject go, Jumper j)
+    {
+        return go.transform.root == j.transform && go.GetComponent<Rigidbody>() != null;
+    }
+
+    [Fact]
+    public void HittingTheLastJumperInFlightRunsTheBulletCamera()
+    {
+        Start();
+        Spot spot = PlaySingleRun("Judges Tower");
+        Jumper jumper = Find<Jumper>("Jumper");
+        Assert.True(jumper.MLastJumperInSet);
+        while (jumper.MBeforeJump) Program.Frame();
+        Run("wait 0.8");
+        Transform hips = jumper.transform.Find("jumper/Armature.001/hips.2");
+        Assert.True(AimAndFire(() => hips, go => PartOf(go, jumper)));
+
+        Assert.True(Manager.bulletCamera.mIsOn);
+        Assert.NotNull(GameObject.Find("/hunting_rifle(Clone)"));
+        Assert.Equal("camera_pos", Manager.camera.transform.parent.name);
+        Run("wait 1.5");
+        Assert.True(Time.timeScale < 1f);
+
+        string distance = null;
+        int cash = 0;
+        while (spot.currentRound == 1 && Time.unscaledTime < 200f)
+        {
+            Program.Frame();
+            GameObject meter = GameObject.Find("DstMeter(Clone)/Canvas/Text");
+            if (meter != null && distance == null && meter.activeInHierarchy)
+            {
+                distance = meter.GetComponent<Text>().text;
+                cash = Manager.points.GetPoints();
+                Assert.Contains("Points_Hit/part0: Hit 100$", Program.Look());
+            }
+        }
+
+        Assert.False(jumper.IsAlive());
+        Assert.Equal(2, spot.currentRound);
+        Assert.False(Manager.bulletCamera.mIsOn);
+        Assert.NotNull(distance);
+        int meters = int.Parse(distance.TrimEnd('M'));
+        Assert.InRange(meters, 100, 200);
+        Assert.True(cash > 100, "cash " + cash);
+        Assert.Equal(Manager.spots.GetSpotByName("Judges Tower").GetMissionByID(2).IsComplete(), meters >= 120);
+    }
+
+    [Fact]
+    public void TheLastJumperHitBeforeTakeOffFallsWithoutTheBullet()
+    {
+        Start();
+        Spot spot = PlaySingleRun("Judges Tower");
+        Jumper jumper = Find<Jumper>("Jumper");
+        Transform hips = jumper.transform.Find("jumper/Armature.001/hips.2");
+        Assert.True(AimAndFire(() => hips, go => PartOf(go, jumper), 3f));
+
+        Assert.True(jumper.MBeforeJump);
+        Assert.False(jumper.IsAlive());
+        Assert.True(Manager.bulletCamera.mIsOn);
+        Assert.Null(GameObject.Find("/hunting_rifle(Clone)"));
+        Assert.Equal("FAIL SHOT", Find<Text>("MenuCanvas/MultiRun").text);
+        Run("wait 5");
+        Assert.Equal(1, spot.currentRound);
+        Run("wait 2");
+        Assert.Equal(2, spot.currentRound);
+        Assert.False(Manager.bulletCamera.mIsOn);
+        Assert.Equal(1f, Time.timeScale);
+    }
+}
