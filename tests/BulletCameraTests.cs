@@ -4,25 +4,12 @@ using Xunit;
 
 public class BulletCameraTests : GameTest
 {
-    static Spot PlaySingleRun(string spotName)
-    {
-        for (int i = 0; i < 8; i++) Random.forcedValues.Enqueue(0.5f);
-        Spot spot = PlaySpot(spotName);
-        Random.forcedValues.Clear();
-        Run("key Space", "wait 1", "hold Mouse1", "wait 0.3");
-        return spot;
-    }
-
-    static bool PartOf(GameObject go, Jumper j)
-    {
-        return go.transform.root == j.transform && go.GetComponent<Rigidbody>() != null;
-    }
-
     [Fact]
     public void HittingTheLastJumperInFlightRunsTheBulletCamera()
     {
         Start();
-        Spot spot = PlaySingleRun("Judges Tower");
+        Spot spot = PlayRun("Judges Tower", 0.5f);
+        Run("hold Mouse1", "wait 0.3");
         Jumper jumper = Find<Jumper>("Jumper");
         Assert.True(jumper.MLastJumperInSet);
         while (jumper.MBeforeJump) Program.Frame();
@@ -64,7 +51,8 @@ public class BulletCameraTests : GameTest
     public void TheLastJumperHitBeforeTakeOffFallsWithoutTheBullet()
     {
         Start();
-        Spot spot = PlaySingleRun("Judges Tower");
+        Spot spot = PlayRun("Judges Tower", 0.5f);
+        Run("hold Mouse1", "wait 0.3");
         Jumper jumper = Find<Jumper>("Jumper");
         Transform hips = jumper.transform.Find("jumper/Armature.001/hips.2");
         Assert.True(AimAndFire(() => hips, go => PartOf(go, jumper), 3f));

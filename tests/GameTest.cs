@@ -102,6 +102,23 @@ public abstract class GameTest : IDisposable
         return false;
     }
 
+    /// <summary>Into a spot whose first round's roll is given (0.5 one jumper, 0.2 two), past the
+    /// intro into first-person view.</summary>
+    protected static Spot PlayRun(string spotName, float roll)
+    {
+        for (int i = 0; i < 8; i++) UnityEngine.Random.forcedValues.Enqueue(roll);
+        Spot spot = PlaySpot(spotName);
+        UnityEngine.Random.forcedValues.Clear();
+        Run("key Space", "wait 1");
+        return spot;
+    }
+
+    /// <summary>A ragdoll part of that jumper.</summary>
+    protected static bool PartOf(GameObject go, Jumper j)
+    {
+        return go.transform.root == j.transform && go.GetComponent<Rigidbody>() != null;
+    }
+
     protected static T Find<T>(string path) { return GameObject.Find(path).GetComponent<T>(); }
 
     public void Dispose()

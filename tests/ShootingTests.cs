@@ -3,27 +3,12 @@ using Xunit;
 
 public class ShootingTests : GameTest
 {
-    /// <summary>Into a spot whose first round is a double run, in first-person view.</summary>
-    static Spot PlayDoubleRun(string spotName)
-    {
-        for (int i = 0; i < 8; i++) Random.forcedValues.Enqueue(0.2f);
-        Spot spot = PlaySpot(spotName);
-        Random.forcedValues.Clear();
-        Run("key Space", "wait 1");
-        return spot;
-    }
-
-    static bool PartOf(GameObject go, Jumper j)
-    {
-        return go.transform.root == j.transform && go.GetComponent<Rigidbody>() != null;
-    }
-
     [Fact]
     public void TheFireKeyKillsAJumperInFlightAndPaysTheKillBonus()
     {
         PlayerPrefs.SetInt("csh", 50);
         Start();
-        Spot spot = PlayDoubleRun("Judges Tower");
+        Spot spot = PlayRun("Judges Tower", 0.2f);
         Jumper first = Find<Jumper>("Jumper");
         Assert.False(first.MLastJumperInSet);
         Run("hold Mouse1", "wait 0.3");
@@ -49,7 +34,7 @@ public class ShootingTests : GameTest
     public void TheWeaponFiresOncePerItsInterval()
     {
         Start();
-        PlayDoubleRun("Forest");
+        PlayRun("Forest", 0.2f);
         Animator weapon = Find<Animator>("Shooter/Body/Arms/ArmsMove/Weapon");
         Run("key Mouse0");
         Assert.DoesNotContain("fire", weapon.triggers);
@@ -68,7 +53,7 @@ public class ShootingTests : GameTest
     public void AnEmptyBreathBarRefusesFocusUntilItIsFull()
     {
         Start();
-        PlayDoubleRun("Forest");
+        PlayRun("Forest", 0.2f);
         Run("hold Mouse1", "wait 0.3", "hold LeftShift", "wait 0.8");
         Assert.True(Manager.shooter.MHoldBreathEnabled);
         Assert.InRange(Time.timeScale, 0.3f, 0.5f);
@@ -92,7 +77,7 @@ public class ShootingTests : GameTest
     {
         PlayerPrefs.SetInt("csh", 50);
         Start();
-        Spot spot = PlayDoubleRun("Judges Tower");
+        Spot spot = PlayRun("Judges Tower", 0.2f);
         Jumper first = Find<Jumper>("Jumper");
         Run("hold Mouse1", "wait 0.3");
         Transform hips = first.transform.Find("jumper/Armature.001/hips.2");
@@ -111,7 +96,7 @@ public class ShootingTests : GameTest
     public void AShotAtASkiLiftChairFreesIt()
     {
         Start();
-        PlayDoubleRun("Judges Tower");
+        PlayRun("Judges Tower", 0.2f);
         Run("hold Mouse1", "wait 0.3");
         Transform chair = GameObject.Find("Enviroment/Ski_Lift/chair").transform;
         Assert.True(AimAndFire(() => chair, go => go.name == "chair_col" && go.transform.parent == chair, 3f));
