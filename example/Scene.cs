@@ -636,6 +636,20 @@ public static class Scene
         Button("Button_Back", shop.transform, "BACK");
         UI("Image", shop.transform).AddComponent<Image>();
 
+        GameObject leaderboards = Screen("Leaderboards");
+        leaderboards.AddComponent<Menu_Leaderboards>();
+        Transform board = UI("Board", leaderboards.transform).transform;
+        Label("loading_txt", board, "LOADING...");
+        Slider("Slider", board, 0f, 1f);
+        GameObject mask = UI("list_mask", board);
+        ((RectTransform)mask.transform).sizeDelta = new Vector2(600f, 400f);
+        // Sized for the top 50 lines of 40 pixels, as its layout would make it.
+        ((RectTransform)UI("list", mask.transform).transform).sizeDelta = new Vector2(600f, 2000f);
+        Button("Button_Back", leaderboards.transform, "BACK");
+        GameObject line = Prefab("Prefabs/Leaderboards/player_line", true);
+        foreach (string field in new string[] { "place", "name", "score" })
+            Label(field, line.transform);
+
         GameObject logo = Screen("Menu_Logo");
         logo.AddComponent<Menu_Logo>();
         UI("logo", logo.transform).AddComponent<Image>();

@@ -126,6 +126,6 @@ public abstract class GameTest : IDisposable
         Assert.Empty(EngineLoop.exceptions);
         Debug.sink = System.Console.WriteLine;
         EngineLoop.Reset();
-        Directory.Delete(DataDir, true);
+        if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
     }
 }
