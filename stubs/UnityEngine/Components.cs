@@ -83,7 +83,6 @@ namespace UnityEngine
         }
         public bool IsInTransition(int layer) { return false; }
         public void Play(int stateHash, int layer, float normalizedTime) { stateTime = normalizedTime; }
-        public void Play(string state) { stateName = state; stateTime = 0f; }
         public void Stop() { mPending.Clear(); }
     }
 
@@ -98,13 +97,11 @@ namespace UnityEngine
         public bool isPlaying { get { return mPlaying; } }
         public void Play() { mPlaying = true; }
         public void Stop() { mPlaying = false; }
-        public void Pause() { mPlaying = false; }
     }
 
     public class ParticleSystem : Component
     {
         public void Play() { }
-        public void Stop() { }
         public bool IsAlive() { return false; }
     }
 
@@ -130,7 +127,6 @@ namespace UnityEngine
     public struct Resolution
     {
         public int width, height, refreshRate;
-        public override string ToString() { return width + " x " + height; }
     }
 
     public static class Screen
@@ -163,7 +159,6 @@ namespace UnityEngine
         public static AnisotropicFiltering anisotropicFiltering;
         public static int vSyncCount;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
-        public static int GetQualityLevel() { return level; }
         internal static void Reset() { level = 0; pixelLightCount = 0; masterTextureLimit = 0; vSyncCount = 0; anisotropicFiltering = AnisotropicFiltering.Disable; }
     }
 

@@ -41,7 +41,6 @@ namespace UnityEngine
             Cursor.lockState = CursorLockMode.None;
             Screen.Reset();
             QualitySettings.Reset();
-            Application.quitRequested = false;
             foreach (Action a in resetHooks) a();
         }
 
@@ -278,7 +277,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
-        public static int frameCount { get { return EngineLoop.frame; } }
         internal static bool inFixedStep;
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : unscaledDeltaTime * timeScale; } }
 
@@ -315,8 +313,6 @@ namespace UnityEngine
         /// <summary>Where log lines go; the host may point it elsewhere.</summary>
         public static Action<string> sink = Console.WriteLine;
         public static void Log(object message) { sink(message == null ? "Null" : message.ToString()); }
-        public static void LogWarning(object message) { Log(message); }
-        public static void LogError(object message) { Log(message); }
         public static void DrawLine(Vector3 a, Vector3 b, Color c, float duration = 0f) { }
     }
 }

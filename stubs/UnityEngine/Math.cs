@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public static Vector2 zero { get { return new Vector2(0, 0); } }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
         public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ")"; }
@@ -21,7 +20,6 @@ namespace UnityEngine
         public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 one { get { return new Vector3(1, 1, 1); } }
         public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
-        public static Vector3 back { get { return new Vector3(0, 0, -1); } }
         public static Vector3 up { get { return new Vector3(0, 1, 0); } }
         public static Vector3 down { get { return new Vector3(0, -1, 0); } }
         public static Vector3 right { get { return new Vector3(1, 0, 0); } }
@@ -240,9 +238,7 @@ namespace UnityEngine
             return current + Math.Sign(target - current) * maxDelta;
         }
         public static float Repeat(float t, float length) { return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length); }
-        public static float Abs(float v) { return Math.Abs(v); }
         public static float Min(float a, float b) { return a < b ? a : b; }
-        public static float Max(float a, float b) { return a > b ? a : b; }
     }
 
     public struct Color
@@ -277,9 +273,6 @@ namespace UnityEngine
             string seed = Environment.GetEnvironmentVariable("GAME_RANDOM_SEED");
             return string.IsNullOrEmpty(seed) ? new System.Random() : new System.Random(int.Parse(seed));
         }
-
-        /// <summary>Reseeds the generator (the host's setting).</summary>
-        public static void InitState(int seed) { sRandom = new System.Random(seed); }
 
         /// <summary>For tests: the next values of Random.value, then the generator again.</summary>
         public static System.Collections.Generic.Queue<float> forcedValues = new System.Collections.Generic.Queue<float>();

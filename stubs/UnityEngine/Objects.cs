@@ -32,7 +32,6 @@ namespace UnityEngine
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         public static void Destroy(Object o) { if (!IsNull(o)) EngineLoop.pendingDestroy.Add(o); }
-        public static void Destroy(Object o, float t) { Destroy(o); }
         public static void DestroyImmediate(Object o) { if (!IsNull(o)) EngineLoop.DestroyNow(o); }
         public static void DontDestroyOnLoad(Object o)
         {
@@ -46,18 +45,6 @@ namespace UnityEngine
             if (original is Component) return Cloner.Clone(((Component)original).gameObject).GetComponent(original.GetType());
             return original;
         }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (GameObject go in EngineLoop.AllSceneObjects())
-            {
-                if (!go.activeInHierarchy) continue;
-                T c = go.GetComponent(typeof(T)) as T;
-                if (c != null) return c;
-            }
-            return null;
-        }
     }
 
     public sealed class GameObject : Object
@@ -69,7 +56,6 @@ namespace UnityEngine
         [NonSerialized] internal int sceneIndex;
         [NonSerialized] Transform mTransform;
         public int layer;
-        public string tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
@@ -170,11 +156,9 @@ namespace UnityEngine
         public GameObject gameObject { get { return go; } internal set { go = value; } }
         public Transform transform { get { return go.transform; } }
         public override string name { get { return go.name; } set { go.name = value; } }
-        public string tag { get { return go.tag; } }
         public Component GetComponent(Type t) { return go.GetComponent(t); }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return transform.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInChildren<T>() { T[] all = GetComponentsInChildren<T>(); return all.Length > 0 ? all[0] : default(T); }
     }
 
     public class Behaviour : Component
@@ -242,7 +226,6 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines.ToArray()) StopCoroutine(c);
         }
 
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Transform : Component, IEnumerable
@@ -285,7 +268,6 @@ namespace UnityEngine
 
         public void SetAsFirstSibling() { MoveSibling(0); }
         public void SetAsLastSibling() { MoveSibling(-1); }
-        public int GetSiblingIndex() { return parentValue != null ? parentValue.children.IndexOf(this) : EngineLoop.roots.IndexOf(this); }
         void MoveSibling(int index)
         {
             List<Transform> list = parentValue != null ? parentValue.children : EngineLoop.roots;
@@ -317,8 +299,6 @@ namespace UnityEngine
             return new Vector3(Div(p.x, localScale.x), Div(p.y, localScale.y), Div(p.z, localScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
         public Vector3 position
         {
             get { return parentValue != null ? parentValue.TransformPoint(localPosition) : localPosition; }
@@ -330,15 +310,6 @@ namespace UnityEngine
             get { return parentValue != null ? parentValue.rotation * localRotation : localRotation; }
             set { localRotation = parentValue != null ? Quaternion.Inverse(parentValue.rotation) * value : value; }
         }
-
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-
-        public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
-        public void LookAt(Vector3 target) { rotation = Quaternion.LookRotation(target - position); }
 
         /// <summary>Relative path, inactive children included.</summary>
         public Transform Find(string path)
@@ -355,12 +326,6 @@ namespace UnityEngine
             return t;
         }
         public Transform FindChild(string path) { return Find(path); }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentValue) if (t == p) return true;
-            return false;
-        }
 
         public new T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
@@ -382,7 +347,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
         public Rect rect { get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); } }
     }
 
@@ -412,7 +376,6 @@ namespace UnityEngine
             GameObject dst = new GameObject(src.name, src.transform is RectTransform);
             dst.activeSelfValue = src.activeSelfValue;
             dst.layer = src.layer;
-            dst.tag = src.tag;
             map[src] = dst;
             map[src.transform] = dst.transform;
             if (parent != null)
@@ -440,7 +403,7 @@ namespace UnityEngine
                 bool engine = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized) continue;
+                    if (f.Attributes.HasFlag(FieldAttributes.NotSerialized)) continue;
                     if (!engine && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
                     f.SetValue(dst, CopyValue(f.GetValue(src), map));
                 }
@@ -465,7 +428,7 @@ namespace UnityEngine
                 foreach (object e in (IList)v) l.Add(CopyValue(e, map));
                 return l;
             }
-            if (t.IsClass && t != typeof(string) && t.IsSerializable && !(v is Delegate))
+            if (t.IsClass && t != typeof(string) && (t.Attributes & TypeAttributes.Serializable) != 0 && !(v is Delegate))
             {
                 object n = Activator.CreateInstance(t);
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))

@@ -37,9 +37,7 @@ namespace UnityEngine
         public static bool GetKey(KeyCode k) { return sHeld.Contains(k); }
         public static bool GetKeyDown(KeyCode k) { return sDown.Contains(k); }
         public static bool anyKey { get { return sHeld.Count > 0; } }
-        public static bool anyKeyDown { get { return sDown.Count > 0; } }
         public static float GetAxis(string name) { float v; return sAxes.TryGetValue(name, out v) ? v : 0f; }
-        public static Vector3 mousePosition;
 
         // Host part: feeding the input for the next frame.
         public static void Hold(KeyCode k) { if (sHeld.Add(k)) sDown.Add(k); }
@@ -87,9 +85,6 @@ namespace UnityEngine
             }
             set { sDataPath = value; PlayerPrefs.Reset(); }
         }
-        internal static bool quitRequested;
-        public static bool isQuitting { get { return quitRequested; } }
-        public static void Quit() { quitRequested = true; }
     }
 
     public static class PlayerPrefs
@@ -131,22 +126,17 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public byte[] bytes;
-        public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
     }
 
     /// <summary>Art that is not there: materials, clips, controllers, meshes load as blank placeholders.</summary>
     public class Material : Object
     {
-        public Color color = Color.white;
         public Material(string name) { this.name = name; }
     }
 
     public class RuntimeAnimatorController : Object { }
 
-    public class AudioClip : Object
-    {
-        public float length = 1f;
-    }
+    public class AudioClip : Object { }
 
     public static class Resources
     {

@@ -23,7 +23,6 @@ namespace UnityEngine.EventSystems
     {
         public Vector2 delta;
         public Vector2 scrollDelta;
-        public Vector2 position;
     }
 }
 
@@ -50,7 +49,7 @@ namespace UnityEngine.UI
 
     public struct ColorBlock
     {
-        public Color normalColor, highlightedColor, pressedColor, disabledColor;
+        public Color normalColor;
     }
 
     public class Selectable : Behaviour
