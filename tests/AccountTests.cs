@@ -10,13 +10,8 @@ public class AccountTests : GameTest
     public void TheLeaderboardShowsTheTotalCashEarnedInASpot()
     {
         Start();
-        Spot tower = PlayRun("Judges Tower", 0.2f);
-        Jumper first = Find<Jumper>("Jumper");
-        Run("hold Mouse1", "wait 0.3");
-        while (first.MBeforeJump) Program.Frame();
-        Run("wait 0.5");
-        Transform hips = first.transform.Find("jumper/Armature.001/hips.2");
-        Assert.True(AimAndFire(() => hips, go => PartOf(go, first)));
+        ShootFirstJumperInFlight("Judges Tower");
+        Spot tower = Manager.spots.GetCurrentSpot();
         Run("release Mouse1");
         while (Manager.spots.GetCurrentSpot() != null && Time.unscaledTime < 300f) Program.Frame();
         Assert.Equal(100, tower.cashEarned);

@@ -113,6 +113,20 @@ public abstract class GameTest : IDisposable
         return spot;
     }
 
+    /// <summary>Into a double run at that spot; zooms in and shoots the first jumper in flight.</summary>
+    protected static Jumper ShootFirstJumperInFlight(string spotName)
+    {
+        PlayRun(spotName, 0.2f);
+        Jumper first = Find<Jumper>("Jumper");
+        Assert.False(first.MLastJumperInSet);
+        Run("hold Mouse1", "wait 0.3");
+        while (first.MBeforeJump) Program.Frame();
+        Run("wait 0.5");
+        Transform hips = first.transform.Find("jumper/Armature.001/hips.2");
+        Assert.True(AimAndFire(() => hips, go => PartOf(go, first)));
+        return first;
+    }
+
     /// <summary>A ragdoll part of that jumper.</summary>
     protected static bool PartOf(GameObject go, Jumper j)
     {

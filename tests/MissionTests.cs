@@ -11,13 +11,7 @@ public class MissionTests : GameTest
     public void MissionProgressShowsOnThePanelAndIsKeptAcrossARestart()
     {
         Start();
-        Spot forest = PlayRun("Forest", 0.2f);
-        Jumper first = Find<Jumper>("Jumper");
-        Run("hold Mouse1", "wait 0.3");
-        while (first.MBeforeJump) Program.Frame();
-        Run("wait 0.5");
-        Transform hips = first.transform.Find("jumper/Armature.001/hips.2");
-        Assert.True(AimAndFire(() => hips, go => PartOf(go, first)));
+        ShootFirstJumperInFlight("Forest");
         Run("wait 0.3");
 
         Assert.Equal("Hit without focus: 1/3", Find<Text>(Rows + "mission0").text);

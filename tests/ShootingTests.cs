@@ -8,15 +8,8 @@ public class ShootingTests : GameTest
     {
         PlayerPrefs.SetInt("csh", 50);
         Start();
-        Spot spot = PlayRun("Judges Tower", 0.2f);
-        Jumper first = Find<Jumper>("Jumper");
-        Assert.False(first.MLastJumperInSet);
-        Run("hold Mouse1", "wait 0.3");
-        while (first.MBeforeJump) Program.Frame();
-        Run("wait 1");
-
-        Transform hips = first.transform.Find("jumper/Armature.001/hips.2");
-        Assert.True(AimAndFire(() => hips, go => PartOf(go, first)));
+        Jumper first = ShootFirstJumperInFlight("Judges Tower");
+        Spot spot = Manager.spots.GetCurrentSpot();
 
         Assert.False(first.IsAlive());
         Assert.Equal(1, spot.hitCount);
