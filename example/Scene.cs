@@ -86,7 +86,7 @@ public static class Scene
     /// <summary>Height of the ground at z, as the boxes below lay it out.</summary>
     public static float GroundY(float z)
     {
-        if (z <= EdgeZ) return (EdgeZ - z) * (float)System.Math.Tan(InRunAngle * Mathf.Deg2Rad) / 1f;
+        if (z <= EdgeZ) return (EdgeZ - z) * (float)System.Math.Tan(InRunAngle * Mathf.Deg2Rad);
         float hillEnd = EdgeZ + HillLength;
         float tan = (float)System.Math.Tan(HillAngle * Mathf.Deg2Rad);
         if (z <= hillEnd) return -HillDrop - (z - EdgeZ) * tan;

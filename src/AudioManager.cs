@@ -19,7 +19,6 @@ public class AudioManager : MonoBehaviour
     private Dictionary<string, AudioSource> mAmbients;
     private Dictionary<string, float> mAmbientVolumes;
     private Coroutine mMusicFade;
-    private Coroutine mAmbientsFade;
     private float mAmbientsLevel = 1f;
 
     public void Init()
@@ -132,19 +131,11 @@ public class AudioManager : MonoBehaviour
     public void FadeAmbients(bool down, float time, float targetVolume)
     {
         mAmbientsLevel = targetVolume;
-        if (mAmbientsFade != null)
-            StopCoroutine(mAmbientsFade);
-        mAmbientsFade = StartCoroutine(FadeAmbientsCRT(time));
-    }
-
-    IEnumerator FadeAmbientsCRT(float time)
-    {
         foreach (KeyValuePair<string, AudioSource> ambient in mAmbients)
         {
             if (ambient.Value.isPlaying)
                 StartCoroutine(FadeSource(ambient.Value, mAmbientVolumes[ambient.Key] * mAmbientsLevel * GetVolume("audio_fx_volume"), time, false));
         }
-        yield break;
     }
 
     IEnumerator FadeSource(AudioSource source, float target, float time, bool stopAtEnd)

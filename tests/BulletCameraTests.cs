@@ -14,8 +14,7 @@ public class BulletCameraTests : GameTest
         Assert.True(jumper.MLastJumperInSet);
         while (jumper.MBeforeJump) Program.Frame();
         Run("wait 0.8");
-        Transform hips = jumper.transform.Find("jumper/Armature.001/hips.2");
-        Assert.True(AimAndFire(() => hips, go => PartOf(go, jumper)));
+        ShootAt(jumper);
 
         Assert.True(Manager.bulletCamera.mIsOn);
         Assert.NotNull(GameObject.Find("/hunting_rifle(Clone)"));
@@ -54,8 +53,7 @@ public class BulletCameraTests : GameTest
         Spot spot = PlayRun("Judges Tower", 0.5f);
         Run("hold Mouse1", "wait 0.3");
         Jumper jumper = Find<Jumper>("Jumper");
-        Transform hips = jumper.transform.Find("jumper/Armature.001/hips.2");
-        Assert.True(AimAndFire(() => hips, go => PartOf(go, jumper), 3f));
+        ShootAt(jumper, 3f);
 
         Assert.True(jumper.MBeforeJump);
         Assert.False(jumper.IsAlive());

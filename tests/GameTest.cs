@@ -122,9 +122,15 @@ public abstract class GameTest : IDisposable
         Run("hold Mouse1", "wait 0.3");
         while (first.MBeforeJump) Program.Frame();
         Run("wait 0.5");
-        Transform hips = first.transform.Find("jumper/Armature.001/hips.2");
-        Assert.True(AimAndFire(() => hips, go => PartOf(go, first)));
+        ShootAt(first);
         return first;
+    }
+
+    /// <summary>Aims at the jumper's hips and fires once the shot would hit one of his parts.</summary>
+    protected static void ShootAt(Jumper j, float timeout = 10f)
+    {
+        Transform hips = j.transform.Find("jumper/Armature.001/hips.2");
+        Assert.True(AimAndFire(() => hips, go => PartOf(go, j), timeout));
     }
 
     /// <summary>A ragdoll part of that jumper.</summary>

@@ -73,8 +73,7 @@ public class ShootingTests : GameTest
         Spot spot = PlayRun("Judges Tower", 0.2f);
         Jumper first = Find<Jumper>("Jumper");
         Run("hold Mouse1", "wait 0.3");
-        Transform hips = first.transform.Find("jumper/Armature.001/hips.2");
-        Assert.True(AimAndFire(() => hips, go => PartOf(go, first), 3f));
+        ShootAt(first, 3f);
 
         Assert.True(first.MBeforeJump);
         Assert.False(first.IsAlive());

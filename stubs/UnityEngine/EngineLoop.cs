@@ -14,7 +14,6 @@ namespace UnityEngine
         internal static List<Transform> roots = new List<Transform>();
         internal static List<Object> pendingDestroy = new List<Object>();
         internal static int suspendCallbacks;
-        internal static int currentScene;
         internal static int frame;
         static float sFixedAccumulator;
         static readonly Dictionary<string, MethodInfo> sMethods = new Dictionary<string, MethodInfo>();
@@ -30,7 +29,6 @@ namespace UnityEngine
             afterFrame.Clear();
             exceptions.Clear();
             suspendCallbacks = 0;
-            currentScene = 0;
             frame = 0;
             sFixedAccumulator = 0f;
             Time.Reset();

@@ -53,7 +53,6 @@ namespace UnityEngine
         [NonSerialized] internal bool activeSelfValue = true;
         [NonSerialized] internal bool isAsset;
         [NonSerialized] internal bool keptOnLoad;
-        [NonSerialized] internal int sceneIndex;
         [NonSerialized] Transform mTransform;
         public int layer;
 
@@ -62,7 +61,6 @@ namespace UnityEngine
         internal GameObject(string name, bool rect)
         {
             this.name = name;
-            sceneIndex = EngineLoop.currentScene;
             mTransform = rect ? new RectTransform() : new Transform();
             mTransform.gameObject = this;
             components.Add(mTransform);
@@ -252,7 +250,7 @@ namespace UnityEngine
             if (parentValue != null) parentValue.children.Remove(this); else EngineLoop.roots.Remove(this);
             parentValue = p;
             if (p != null) p.children.Add(this);
-            else { EngineLoop.roots.Add(this); gameObject.sceneIndex = EngineLoop.currentScene; }
+            else EngineLoop.roots.Add(this);
             if (worldPositionStays)
             {
                 position = pos;

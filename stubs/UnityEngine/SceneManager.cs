@@ -19,7 +19,6 @@ namespace UnityEngine.SceneManagement
             {
                 foreach (Transform root in EngineLoop.roots.ToArray())
                     if (!root.gameObject.keptOnLoad) EngineLoop.DestroyNow(root.gameObject);
-                EngineLoop.currentScene++;
                 sScenes[name]();
             });
         }
