@@ -93,6 +93,10 @@ public static class Scene
         return -HillDrop - HillLength * tan;
     }
 
+    /// <summary>Wide enough that a body thrown off the hill or a chair shot off the lift lands on the
+    /// ground.</summary>
+    const float GroundWidth = 400f;
+
     static void Slope(Transform parent, float zTop, float zBottom, float angle)
     {
         Vector3 top = new Vector3(0f, GroundY(zTop + 0.001f), zTop);
@@ -100,7 +104,7 @@ public static class Scene
         Quaternion rot = Quaternion.Euler(angle, 0f, 0f);
         float length = Vector3.Distance(top, bottom);
         GameObject box = Obj("Terrain", parent, (top + bottom) / 2f - rot * Vector3.up * 1f, rot);
-        box.AddComponent<BoxCollider>().size = new Vector3(60f, 2f, length);
+        box.AddComponent<BoxCollider>().size = new Vector3(GroundWidth, 2f, length);
     }
 
     static void BuildEnvironment()
@@ -113,8 +117,8 @@ public static class Scene
         Slope(env, inRunTop, EdgeZ, InRunAngle);
         Slope(env, EdgeZ, EdgeZ + HillLength, HillAngle);
         float outY = GroundY(EdgeZ + HillLength + 1f);
-        GameObject outrun = Obj("Terrain", env, new Vector3(0f, outY - 1f, EdgeZ + HillLength + 100f), Quaternion.identity);
-        outrun.AddComponent<BoxCollider>().size = new Vector3(200f, 2f, 200f);
+        GameObject outrun = Obj("Terrain", env, new Vector3(0f, outY - 1f, EdgeZ + HillLength + 200f), Quaternion.identity);
+        outrun.AddComponent<BoxCollider>().size = new Vector3(GroundWidth, 2f, 400f);
 
         GameObject lift = Obj("Ski_Lift", env, new Vector3(35f, GroundY(EdgeZ + 90f) + 8f, EdgeZ + 90f), Quaternion.identity);
         lift.AddComponent<Ski_Lift>();
@@ -284,12 +288,14 @@ public static class Scene
 
     public const int RagdollLayer = 8, JumperLayer = 9, SkeletonLayer = 11, SkiLayer = 12;
 
-    /// <summary>A ragdoll part: a kinematic body with a sphere collider on the ragdoll layer.</summary>
-    static Transform Bone(string name, Transform parent, Vector3 offset, float radius)
+    /// <summary>A ragdoll part: a kinematic body of that mass (kg; the parts add up to a grown
+    /// person's 75 kg) with a sphere collider on the ragdoll layer.</summary>
+    static Transform Bone(string name, Transform parent, Vector3 offset, float radius, float mass)
     {
         GameObject b = Obj(name, parent, offset, Quaternion.identity);
         b.layer = RagdollLayer;
         Rigidbody rb = b.AddComponent<Rigidbody>();
+        rb.mass = mass;
         rb.isKinematic = true;
         rb.useGravity = false;
         b.AddComponent<SphereCollider>().radius = radius;
@@ -307,8 +313,8 @@ public static class Scene
 
     static void Limb(Transform parent, string side, float x)
     {
-        Transform upper = Bone("upper_arm." + side, parent, new Vector3(x * 0.2f, 0.2f, 0f), 0.07f);
-        Transform forearm = Bone("forearm." + side, upper, new Vector3(x * 0.28f, 0f, 0f), 0.06f);
+        Transform upper = Bone("upper_arm." + side, parent, new Vector3(x * 0.2f, 0.2f, 0f), 0.07f, 2.5f);
+        Transform forearm = Bone("forearm." + side, upper, new Vector3(x * 0.28f, 0f, 0f), 0.06f, 2f);
         Obj("hand." + side, forearm, new Vector3(x * 0.25f, 0f, 0f), Quaternion.identity);
         Skel("skel_upper_arm." + side, upper, "bone", 0.03f);
         Skel("skel_forearm." + side, forearm, "bone", 0.03f);
@@ -316,8 +322,8 @@ public static class Scene
 
     static void Leg(Transform hips, string side, float x)
     {
-        Transform thigh = Bone("thigh." + side, hips, new Vector3(x * 0.1f, -0.1f, 0f), 0.09f);
-        Transform shin = Bone("shin." + side, thigh, new Vector3(0f, -0.45f, 0f), 0.07f);
+        Transform thigh = Bone("thigh." + side, hips, new Vector3(x * 0.1f, -0.1f, 0f), 0.09f, 8f);
+        Transform shin = Bone("shin." + side, thigh, new Vector3(0f, -0.45f, 0f), 0.07f, 4.5f);
         Transform foot = Obj("foot." + side, shin, new Vector3(0f, -0.4f, 0f), Quaternion.identity).transform;
         Obj("ski_bone." + side, foot, new Vector3(0f, -0.05f, 0f), Quaternion.Euler(90f, 0f, 0f));
         Skel("skel_thigh." + side, thigh, "bone", 0.04f);
@@ -341,12 +347,12 @@ public static class Scene
         GameObject model = Obj("jumper", root.transform);
         model.AddComponent<Animator>().stateName = "Prepare_idle 0";
         Transform armature = Obj("Armature.001", model.transform).transform;
-        Transform hips2 = Bone("hips.2", armature, new Vector3(0f, 1f, 0f), 0.14f);
+        Transform hips2 = Bone("hips.2", armature, new Vector3(0f, 1f, 0f), 0.14f, 12f);
         Transform hips = Obj("hips", hips2).transform;
-        Transform spine = Bone("spine", hips, new Vector3(0f, 0.2f, 0f), 0.13f);
-        Transform ribs = Bone("ribs", spine, new Vector3(0f, 0.25f, 0f), 0.15f);
-        Transform neck = Bone("neck", ribs, new Vector3(0f, 0.25f, 0f), 0.06f);
-        Transform head = Bone("head", neck, new Vector3(0f, 0.15f, 0f), 0.11f);
+        Transform spine = Bone("spine", hips, new Vector3(0f, 0.2f, 0f), 0.13f, 8f);
+        Transform ribs = Bone("ribs", spine, new Vector3(0f, 0.25f, 0f), 0.15f, 15f);
+        Transform neck = Bone("neck", ribs, new Vector3(0f, 0.25f, 0f), 0.06f, 1f);
+        Transform head = Bone("head", neck, new Vector3(0f, 0.15f, 0f), 0.11f, 5f);
         Limb(ribs, "L", -1f);
         Limb(ribs, "R", 1f);
         Leg(hips2, "L", -1f);

@@ -50,15 +50,18 @@ namespace UnityEngine
         {
             normal = Vector3.zero;
             Vector3 c = transform.TransformPoint(center);
-            float r = WorldRadius;
-            Vector3 oc = origin - c;
-            float b = Vector3.Dot(oc, dir);
-            float cc = oc.sqrMagnitude - r * r;
+            double r2 = (double)WorldRadius * WorldRadius;
+            double ox = c.x - origin.x, oy = c.y - origin.y, oz = c.z - origin.z;
+            double len = Math.Sqrt((double)dir.x * dir.x + (double)dir.y * dir.y + (double)dir.z * dir.z);
+            double dx = dir.x / len, dy = dir.y / len, dz = dir.z / len;
+            // In double precision from the centre's distance to the ray, so that a ray passing just
+            // outside a far sphere does not count as a hit.
+            double along = ox * dx + oy * dy + oz * dz;
+            double px = ox - along * dx, py = oy - along * dy, pz = oz - along * dz;
+            double perp2 = px * px + py * py + pz * pz;
             // As in the engine, a ray that starts inside a collider does not hit it.
-            if (cc <= 0f) return -1f;
-            float disc = b * b - cc;
-            if (disc < 0f) return -1f;
-            float t = -b - (float)Math.Sqrt(disc);
+            if (ox * ox + oy * oy + oz * oz <= r2 || perp2 > r2) return -1f;
+            float t = (float)(along - Math.Sqrt(r2 - perp2));
             if (t < 0f) return -1f;
             normal = (origin + dir * t - c).normalized;
             return t;
@@ -116,7 +119,7 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity;
+        [NonSerialized] Vector3 mVelocity;
         public Vector3 angularVelocity;
         public float mass = 1f;
         public float angularDrag = 0.05f;
@@ -126,6 +129,14 @@ namespace UnityEngine
         public CollisionDetectionMode collisionDetectionMode;
         public RigidbodyConstraints constraints;
         [NonSerialized] Vector3 mForce;
+
+        /// <summary>As in the engine, a kinematic body keeps no velocity of its own: setting one
+        /// does not move it, and it reads zero.</summary>
+        public Vector3 velocity
+        {
+            get { return isKinematic ? Vector3.zero : mVelocity; }
+            set { if (!isKinematic) mVelocity = value; }
+        }
 
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 
@@ -142,7 +153,11 @@ namespace UnityEngine
         }
         public void AddForceAtPosition(Vector3 f, Vector3 pos, ForceMode mode = ForceMode.Force) { AddForce(f, mode); }
 
-        internal void ClearForce() { mForce = Vector3.zero; }
+        internal void ClearForce()
+        {
+            mForce = Vector3.zero;
+            if (isKinematic) mVelocity = Vector3.zero;
+        }
 
         internal bool Held { get { return isKinematic || GetComponent<ConfigurableJoint>() != null; } }
 
@@ -150,11 +165,11 @@ namespace UnityEngine
         {
             Vector3 accel = mForce + (useGravity ? Physics.gravity : Vector3.zero);
             mForce = Vector3.zero;
-            velocity += accel * dt;
-            if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) velocity.x = 0f;
-            if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) velocity.y = 0f;
-            if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) velocity.z = 0f;
-            Vector3 step = velocity * dt;
+            mVelocity += accel * dt;
+            if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) mVelocity.x = 0f;
+            if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) mVelocity.y = 0f;
+            if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) mVelocity.z = 0f;
+            Vector3 step = mVelocity * dt;
             float dist = step.magnitude;
             if (dist < 1e-6f) { position = start; return; }
             Vector3 dir = step / dist;
@@ -164,7 +179,7 @@ namespace UnityEngine
             if (Physics.Cast(start, dir, dist + extent, -1, transform.root, out hit))
             {
                 position = start + dir * Math.Max(0f, hit.distance - extent);
-                velocity = Vector3.zero;
+                mVelocity = Vector3.zero;
                 return;
             }
             position = start + step;
