@@ -461,9 +461,6 @@ public class Jumper : MonoBehaviour
         if (!mBeforeJump && !mHasLanded) 
         {
             Manager.spots.GetCurrentSpot().mJumpersKilledInRound++;
-            // An instant kill pays the kill bonus here; the bullet camera pays it with the part scores.
-            if (mInstantDeath)
-                Manager.points.AddPoints(Manager.spots.GetCurrentSpot().killBonus, hitPos);
 
             // The kill count within the round picks the banner: 1 shows HIT, and 2 to 4 also show
             // cash x2 to x4; from 5 kills on, nothing is shown.

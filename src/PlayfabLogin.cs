@@ -171,17 +171,17 @@ public class PlayfabLogin : MonoBehaviour
         Utils.Log("Update total cash: old = " + mTotalCash + " new = " + (mTotalCash + cashIncome));
 
         // achievements - total cash wasted
-        if (mTotalCash < 100000 && (mTotalCash + cashIncome) > 100000 && SteamManager.Initialized)
+        if (mTotalCash < 100000 && (mTotalCash + cashIncome) >= 100000 && SteamManager.Initialized)
         {
             SteamUserStats.SetAchievement("WELL_PAID_1");
             SteamUserStats.StoreStats();
         }
-        if (mTotalCash < 500000 && (mTotalCash + cashIncome) > 500000 && SteamManager.Initialized)
+        if (mTotalCash < 500000 && (mTotalCash + cashIncome) >= 500000 && SteamManager.Initialized)
         {
             SteamUserStats.SetAchievement("WELL_PAID_2");
             SteamUserStats.StoreStats();
         }
-        if (mTotalCash < 1000000 && (mTotalCash + cashIncome) > 1000000 && SteamManager.Initialized)
+        if (mTotalCash < 1000000 && (mTotalCash + cashIncome) >= 1000000 && SteamManager.Initialized)
         {
             SteamUserStats.SetAchievement("WELL_PAID_3");
             SteamUserStats.StoreStats();

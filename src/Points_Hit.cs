@@ -53,7 +53,9 @@ public class Points_Hit : MonoBehaviour {
     {
         // This banks only mTotalPoints, without a pop-up. Ground and distance amounts are not part
         // of it.
-        Manager.points.AddPoints(mTotalPoints, Vector3.zero, false);
+        // mTotalPoints is already scaled by the round's kills and AddPoints scales again, so it is
+        // handed on unscaled and the cash added is the shown sum.
+        Manager.points.AddPoints(mTotalPoints / Manager.spots.GetCurrentSpot().mJumpersKilledInRound, Vector3.zero, false);
     }
 
     public void ShowNextElement(string elemName, int points, bool organs = false)

@@ -235,6 +235,7 @@ public class Spot : MonoBehaviour
             if (GameObject.Find("PlayfabLogin") != null)
                 GameObject.Find("PlayfabLogin").GetComponent<PlayfabLogin>().UpdateTotalCash(cashEarned);
 
+            mActive = true;
             return;
         }
 

@@ -10,11 +10,11 @@ public class AccountTests : GameTest
     public void TheLeaderboardShowsTheTotalCashEarnedInASpot()
     {
         Start();
-        ShootFirstJumperInFlight("Judges Tower");
+        ShootLastJumperInFlight("Judges Tower");
         Spot tower = Manager.spots.GetCurrentSpot();
         Run("release Mouse1");
         while (Manager.spots.GetCurrentSpot() != null && Time.unscaledTime < 300f) Program.Frame();
-        Assert.Equal(100, tower.cashEarned);
+        Assert.True(tower.cashEarned > 100);
 
         Run("click MenuCanvas/Menu_SpotSelection OnBackButtonPressed", "wait 0.5",
             "click MenuCanvas/Menu_Main OnMenuLeaderboardsPressed", "wait 0.5");
@@ -22,7 +22,7 @@ public class AccountTests : GameTest
         Assert.DoesNotContain("loading_txt", look);
         Assert.Contains("list/player_line(Clone)/place: 1", look);
         Assert.Contains("list/player_line(Clone)/name: Player", look);
-        Assert.Contains("list/player_line(Clone)/score: 100$", look);
+        Assert.Contains("list/player_line(Clone)/score: " + tower.cashEarned + "$", look);
         Assert.Equal((Color)new Color32(208, 188, 78, 255), Find<Text>("MenuCanvas/Leaderboards/Board/list_mask/list/player_line(Clone)/name").color);
 
         Run("set MenuCanvas/Leaderboards/Board/Slider 0.5");
@@ -67,9 +67,9 @@ public class AccountTests : GameTest
         PlayfabLogin login = Find<PlayfabLogin>("PlayfabLogin");
         login.UpdateTotalCash(99999);
         Assert.DoesNotContain("WELL_PAID_1", SteamUserStats.achievements);
-        login.UpdateTotalCash(2);
+        login.UpdateTotalCash(1);
         Assert.Contains("WELL_PAID_1", SteamUserStats.achievements);
-        login.UpdateTotalCash(400000);
+        login.UpdateTotalCash(400001);
         Assert.Contains("WELL_PAID_2", SteamUserStats.achievements);
         Assert.DoesNotContain("WELL_PAID_3", SteamUserStats.achievements);
         login.UpdateTotalCash(500000);

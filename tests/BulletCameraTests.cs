@@ -8,13 +8,8 @@ public class BulletCameraTests : GameTest
     public void HittingTheLastJumperInFlightRunsTheBulletCamera()
     {
         Start();
-        Spot spot = PlayRun("Judges Tower", 0.5f);
-        Run("hold Mouse1", "wait 0.3");
-        Jumper jumper = Find<Jumper>("Jumper");
-        Assert.True(jumper.MLastJumperInSet);
-        while (jumper.MBeforeJump) Program.Frame();
-        Run("wait 0.8");
-        ShootAt(jumper);
+        Jumper jumper = ShootLastJumperInFlight("Judges Tower");
+        Spot spot = Manager.spots.GetCurrentSpot();
 
         Assert.True(Manager.bulletCamera.mIsOn);
         Assert.NotNull(GameObject.Find("/hunting_rifle(Clone)"));
@@ -44,6 +39,41 @@ public class BulletCameraTests : GameTest
         Assert.InRange(meters, 100, 200);
         Assert.True(cash > 100, "cash " + cash);
         Assert.Equal(Manager.spots.GetSpotByName("Judges Tower").GetMissionByID(2).IsComplete(), meters >= 120);
+    }
+
+    [Fact]
+    public void ADoubleKillAddsTheCashThePanelSums()
+    {
+        Start();
+        Jumper first = ShootFirstJumperInFlight("Judges Tower");
+        Spot spot = Manager.spots.GetCurrentSpot();
+        Assert.False(first.IsAlive());
+        int cash = Manager.points.GetPoints();
+        Assert.Equal(0, cash);
+
+        Jumper last = ((System.Collections.Generic.List<GameObject>)typeof(Spot).GetField("mSpawnedJumpers",
+            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(spot))[1].GetComponent<Jumper>();
+        while (last.MBeforeJump) Program.Frame();
+        Run("wait 0.5");
+        ShootAt(last);
+        Assert.True(Manager.bulletCamera.mIsOn);
+
+        // The panel's last sum, its first row and the cash held while it was shown.
+        Transform panel = GameObject.Find("MenuCanvas/Points_Hit").transform;
+        string shown = null, hit = null;
+        while (spot.currentRound == 1 && Time.unscaledTime < 100f)
+        {
+            if (panel.Find("Sum").gameObject.activeSelf)
+            {
+                shown = panel.Find("Sum").GetComponent<Text>().text;
+                hit = panel.Find("part0").GetComponent<Text>().text;
+                cash = Manager.points.GetPoints();
+            }
+            Program.Frame();
+        }
+        Assert.Equal("CASH x2", Find<Text>("MenuCanvas/ScoreMultiplier").text);
+        Assert.Equal("Hit 200$", hit);
+        Assert.Equal(shown, cash + "$");
     }
 
     [Fact]

@@ -126,6 +126,20 @@ public abstract class GameTest : IDisposable
         return first;
     }
 
+    /// <summary>Into a spot's round of one jumper; zooms in and shoots him in flight, which starts
+    /// the bullet camera.</summary>
+    protected static Jumper ShootLastJumperInFlight(string spotName)
+    {
+        PlayRun(spotName, 0.5f);
+        Run("hold Mouse1", "wait 0.3");
+        Jumper jumper = Find<Jumper>("Jumper");
+        Assert.True(jumper.MLastJumperInSet);
+        while (jumper.MBeforeJump) Program.Frame();
+        Run("wait 0.8");
+        ShootAt(jumper);
+        return jumper;
+    }
+
     /// <summary>Aims at the jumper's hips and fires once the shot would hit one of his parts.</summary>
     protected static void ShootAt(Jumper j, float timeout = 10f)
     {

@@ -4,7 +4,7 @@ using Xunit;
 public class ShootingTests : GameTest
 {
     [Fact]
-    public void TheFireKeyKillsAJumperInFlightAndPaysTheKillBonus()
+    public void TheFireKeyKillsAJumperInFlightWhoPaysNothingOfHisOwn()
     {
         PlayerPrefs.SetInt("csh", 50);
         Start();
@@ -15,12 +15,10 @@ public class ShootingTests : GameTest
         Assert.Equal(1, spot.hitCount);
         Assert.Equal(1, spot.mJumpersKilledInRound);
         Assert.Equal("HIT", Find<UnityEngine.UI.Text>("MenuCanvas/MultiRun").text);
-        Assert.Equal(150, Manager.points.GetPoints());
-        Assert.Equal(150, PlayerPrefs.GetInt("csh"));
-        Assert.NotNull(GameObject.Find("MenuCanvas/Points/PointsFly(Clone)"));
+        Assert.Equal(50, Manager.points.GetPoints());
+        Assert.Equal(50, PlayerPrefs.GetInt("csh"));
+        Assert.Null(GameObject.Find("MenuCanvas/Points/PointsFly(Clone)"));
         Assert.Equal("Hit in a row: 1/2", Find<UnityEngine.UI.Text>("MenuCanvas/Objectives/missions_group/mission1").text);
-        Run("wait 1");
-        Assert.Equal("150 $", Find<UnityEngine.UI.Text>("MenuCanvas/Points").text);
     }
 
     [Fact]

@@ -48,6 +48,21 @@ public class SpotTests : GameTest
     }
 
     [Fact]
+    public void TheSkipKeyEndsTheSummary()
+    {
+        Start();
+        Spot spot = PlaySpot("Judges Tower");
+        spot.currentRound = spot.stages;
+        while (Find<UnityEngine.UI.Text>("MenuCanvas/MultiRun").text != "SPOT CLEAR !") Program.Frame();
+        Run("wait 1");
+        Assert.Same(spot, Manager.spots.GetCurrentSpot());
+
+        Run("key Space", "wait 0.1");
+        Assert.Null(Manager.spots.GetCurrentSpot());
+        Assert.Equal("Menu_SpotSelection", Manager.menuManager.GetCurrentScreen().name);
+    }
+
+    [Fact]
     public void TheSkipKeyEndsTheIntroAndStartsTheJumper()
     {
         Start();
