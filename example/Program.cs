@@ -163,7 +163,7 @@ public static class Program
     }
 
     /// <summary>What the player's mouse does to a slider, toggle, input field or dropdown: sets its
-    /// value, then runs the handler that the scene wires to its change event.</summary>
+    /// value, whose change event runs the handler that the scene wires to it.</summary>
     static void Set(string path, string value)
     {
         GameObject go = GameObject.Find(path);
@@ -173,8 +173,6 @@ public static class Program
         else if (go.GetComponent<InputField>() != null) go.GetComponent<InputField>().text = value;
         else if (go.GetComponent<Dropdown>() != null) go.GetComponent<Dropdown>().value = int.Parse(value);
         else throw new ArgumentException(path + " is not a control");
-        foreach (KeyValuePair<string, string> h in Scene.ControlHandlers)
-            if (path.EndsWith("/" + h.Key)) Call(path.Substring(0, path.Length - h.Key.Length - 1), h.Value, null);
     }
 
     static object Convert(object argument, Type type)

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -518,6 +517,15 @@ public static class Scene
         return slider;
     }
 
+    /// <summary>Wires a control's change event to a method of the screen's behaviour, as the scene
+    /// does; Instantiate copies the wiring with the screen.</summary>
+    static void OnChange(Selectable control, MonoBehaviour screen, string method)
+    {
+        UnityEngine.Events.UnityEventBase changed = control is Slider ? ((Slider)control).onValueChanged
+            : control is Toggle ? ((Toggle)control).onValueChanged : (UnityEngine.Events.UnityEventBase)((InputField)control).onValueChanged;
+        changed.AddPersistentListener(screen, method);
+    }
+
     static void KeyLine(Transform list, string action, string label)
     {
         GameObject line = UI(action, list);
@@ -531,7 +539,7 @@ public static class Scene
     {
         GameObject options = Prefab("Prefabs/Menu/Options", true);
         options.AddComponent<CanvasGroup>();
-        options.AddComponent<Menu_Options>();
+        Menu_Options menu = options.AddComponent<Menu_Options>();
         Transform tabs = UI("tabs", options.transform).transform;
         foreach (string tab in new string[] { "Keyboard", "Mouse", "Audio", "Video" })
             Button(tab + "_tab", tabs, tab.ToUpper());
@@ -547,60 +555,41 @@ public static class Scene
         KeyLine(list, "key_focus", "Focus");
         KeyLine(list, "key_skip", "Skip");
         KeyLine(list, "key_objectives", "Objectives");
-        Slider("Slider", keysList, 0f, 1f);
+        OnChange(Slider("Slider", keysList, 0f, 1f), menu, "ScrollKeysSlider");
         Button("Button_key_default", keyboard, "Default");
         Button("Button_key_change", keyboard, "Change");
 
         Transform mouse = UI("Sec_Mouse", options.transform).transform;
         Label("sensitivity_label", mouse, "Sensitivity");
-        Slider("Slider", mouse, 1f, 10f);
-        UI("InputField", mouse).AddComponent<InputField>();
+        OnChange(Slider("Slider", mouse, 1f, 10f), menu, "OnMouseSensivitySlider");
+        OnChange(UI("InputField", mouse).AddComponent<InputField>(), menu, "OnMouseSensivityInput");
         Label("invert_label", mouse, "Invert Vertically");
-        UI("Toggle", mouse).AddComponent<Toggle>();
+        OnChange(UI("Toggle", mouse).AddComponent<Toggle>(), menu, "OnMouseInverToggle");
 
         Transform audio = UI("Sec_Audio", options.transform).transform;
         Label("fx_volume_label", audio, "Volume");
-        Slider("Slider_fx", audio, 0f, 1f);
-        Slider("Slider_music", audio, 0f, 1f);
+        OnChange(Slider("Slider_fx", audio, 0f, 1f), menu, "OnFXVolumeSlider");
+        OnChange(Slider("Slider_music", audio, 0f, 1f), menu, "OnMusicVolumeSlider");
 
         Transform video = UI("Sec_Video", options.transform).transform;
         Transform basic = UI("basic", video).transform;
         Label("monitor_name", basic, "Display");
         UI("monitor_list", basic).AddComponent<Dropdown>();
         Label("res_name", basic, "Resolution");
-        Slider("res_slider", basic, 0f, 1f);
+        OnChange(Slider("res_slider", basic, 0f, 1f), menu, "OnResolutionSlider");
         Label("res_label", basic);
-        UI("wind_toggle", basic).AddComponent<Toggle>();
+        OnChange(UI("wind_toggle", basic).AddComponent<Toggle>(), menu, "OnWindowedModeToggle");
         Label("vs_name", basic, "Vertical Sync.");
-        UI("vs_toggle", basic).AddComponent<Toggle>();
-        UI("blood_toggle", basic).AddComponent<Toggle>();
+        OnChange(UI("vs_toggle", basic).AddComponent<Toggle>(), menu, "OnVSyncToggle");
+        OnChange(UI("blood_toggle", basic).AddComponent<Toggle>(), menu, "OnBloodToggle");
         Label("quality_name", basic, "Quality");
-        Slider("quality_slider", basic, 0f, 4f);
+        OnChange(Slider("quality_slider", basic, 0f, 4f), menu, "OnVideoQualitySlider");
         Label("quality_label", basic);
         Transform advanced = UI("advanced", video).transform;
         advanced.gameObject.SetActive(false);
-        Slider("pxl_slider", advanced, 0f, 7f);
+        OnChange(Slider("pxl_slider", advanced, 0f, 7f), menu, "OnPxLightSlider");
         Label("pxl_label", advanced);
     }
-
-    /// <summary>What each control's change event calls on its screen, as the scene wires it: the
-    /// control's path under the screen, and the method.</summary>
-    public static readonly Dictionary<string, string> ControlHandlers = new Dictionary<string, string>
-    {
-        { "Sec_Keyboard/KeysList/Slider", "ScrollKeysSlider" },
-        { "Sec_Mouse/Slider", "OnMouseSensivitySlider" },
-        { "Sec_Mouse/InputField", "OnMouseSensivityInput" },
-        { "Sec_Mouse/Toggle", "OnMouseInverToggle" },
-        { "Sec_Audio/Slider_fx", "OnFXVolumeSlider" },
-        { "Sec_Audio/Slider_music", "OnMusicVolumeSlider" },
-        { "Sec_Video/basic/res_slider", "OnResolutionSlider" },
-        { "Sec_Video/basic/wind_toggle", "OnWindowedModeToggle" },
-        { "Sec_Video/basic/vs_toggle", "OnVSyncToggle" },
-        { "Sec_Video/basic/blood_toggle", "OnBloodToggle" },
-        { "Sec_Video/basic/quality_slider", "OnVideoQualitySlider" },
-        { "Sec_Video/advanced/pxl_slider", "OnPxLightSlider" },
-        { "Board/Slider", "OnSliderChanged" },
-    };
 
     static void BuildMenus()
     {
@@ -643,10 +632,10 @@ public static class Scene
         UI("Image", shop.transform).AddComponent<Image>();
 
         GameObject leaderboards = Screen("Leaderboards");
-        leaderboards.AddComponent<Menu_Leaderboards>();
+        Menu_Leaderboards leaderboardsMenu = leaderboards.AddComponent<Menu_Leaderboards>();
         Transform board = UI("Board", leaderboards.transform).transform;
         Label("loading_txt", board, "LOADING...");
-        Slider("Slider", board, 0f, 1f);
+        OnChange(Slider("Slider", board, 0f, 1f), leaderboardsMenu, "OnSliderChanged");
         GameObject mask = UI("list_mask", board);
         ((RectTransform)mask.transform).sizeDelta = new Vector2(600f, 400f);
         // Sized for the top 50 lines of 40 pixels, as its layout would make it.

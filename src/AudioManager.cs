@@ -20,6 +20,7 @@ public class AudioManager : MonoBehaviour
     private Dictionary<string, float> mAmbientVolumes;
     private Coroutine mMusicFade;
     private float mAmbientsLevel = 1f;
+    private float mFXVolume = -1f;
 
     public void Init()
     {
@@ -47,6 +48,14 @@ public class AudioManager : MonoBehaviour
         if (Manager.options == null || !float.TryParse(Manager.options.GetValue(option), out volume))
             return 1f;
         return volume;
+    }
+
+    /// <summary>
+    /// The FX level last given to ChangeSFXVolume; the stored option until then.
+    /// </summary>
+    private float GetFXVolume()
+    {
+        return mFXVolume >= 0f ? mFXVolume : GetVolume("audio_fx_volume");
     }
 
     public void PlayMusic(Music_Type type, float fadeTime = 1f, bool loop = true)
@@ -81,7 +90,7 @@ public class AudioManager : MonoBehaviour
         source.pitch = pitch;
         source.loop = loop;
         source.ignoreListenerPause = ignoreListenerPause;
-        source.volume = GetVolume("audio_fx_volume");
+        source.volume = GetFXVolume();
         source.Play();
     }
 
@@ -108,7 +117,7 @@ public class AudioManager : MonoBehaviour
             source.volume = 0f;
             source.Play();
         }
-        StartCoroutine(FadeSource(source, volume * mAmbientsLevel * GetVolume("audio_fx_volume"), fadeTime, false));
+        StartCoroutine(FadeSource(source, volume * mAmbientsLevel * GetFXVolume(), fadeTime, false));
     }
 
     public void StopAmbient(string name)
@@ -134,7 +143,7 @@ public class AudioManager : MonoBehaviour
         foreach (KeyValuePair<string, AudioSource> ambient in mAmbients)
         {
             if (ambient.Value.isPlaying)
-                StartCoroutine(FadeSource(ambient.Value, mAmbientVolumes[ambient.Key] * mAmbientsLevel * GetVolume("audio_fx_volume"), time, false));
+                StartCoroutine(FadeSource(ambient.Value, mAmbientVolumes[ambient.Key] * mAmbientsLevel * GetFXVolume(), time, false));
         }
     }
 
@@ -155,6 +164,7 @@ public class AudioManager : MonoBehaviour
 
     public void ChangeSFXVolume(float volume)
     {
+        mFXVolume = volume;
         foreach (AudioSource source in mSounds.Values)
             source.volume = volume;
         foreach (KeyValuePair<string, AudioSource> ambient in mAmbients)

@@ -197,6 +197,7 @@ public class Menu_Options:MonoBehaviour
 		Manager.options.SetValue("video_vsync", mVSync.isOn ? "true" : "false");
 		Manager.options.SetValue("blood_enabled", mBlood.isOn ? "true" : "false");
 		Manager.options.SetValue("video_quality", mVideoQualitySlider.value.ToString());
+		Manager.options.SetValue("video_pxl", ((int)mPxLCountSlider.value+1).ToString());
 		// Runs after all video values are written, so SetVideo reads the new values.
 		Manager.videoManager.SetVideo();
 
@@ -410,6 +411,7 @@ public class Menu_Options:MonoBehaviour
 		mVSync.isOn = Manager.options.GetValue("video_vsync") == "true";
 		mBlood.isOn = Manager.options.GetValue("blood_enabled") == "true";
 
+		mPxLCountSlider.value = int.Parse(Manager.options.GetValue("video_pxl"))-1;
 		mVideoQualitySlider.value = (float)int.Parse(Manager.options.GetValue("video_quality"));
 		switch((int)mVideoQualitySlider.value)
 		{

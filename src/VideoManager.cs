@@ -106,8 +106,9 @@ public class VideoManager : MonoBehaviour {
 
 
     /// <summary>
-    /// Maps presets 0..3 to quality levels 0, 2, 4, 5 with a shader LOD cap; other values change
-    /// nothing. The crowd is shown only on 2 and 3.
+    /// Maps presets 0..3 to quality levels 0, 2, 4, 5 with a shader LOD cap; 4, the advanced page,
+    /// applies the stored advanced settings. The crowd is shown only on 2 and 3. Vsync follows the
+    /// stored option.
     /// </summary>
     public void SetVideoQualityPreset(int option)
     {
@@ -142,6 +143,10 @@ public class VideoManager : MonoBehaviour {
                 Shader.globalMaximumLOD = 600;
                 if (crowd != null) crowd.SetActive(true);
                 break;
+            case 4:
+                SetVideoQualityFromPlayerPrefs();
+                break;
         }
+        QualitySettings.vSyncCount = vsync ? 1 : 0;
     }
 }

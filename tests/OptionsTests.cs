@@ -27,14 +27,16 @@ public class OptionsTests : GameTest
         Run("click " + Options + " ToAdvanced", "wait 0.1", "set " + Options + "/Sec_Video/advanced/pxl_slider 5");
         Assert.Equal(6, QualitySettings.pixelLightCount);
         Assert.Equal("6", Find<Text>(Options + "/Sec_Video/advanced/pxl_label").text);
-        Run("click " + Options + " ToBasic", "set " + Options + "/Sec_Video/basic/quality_slider 0");
+        Run("click " + Options + " ToBasic", "set " + Options + "/Sec_Video/basic/quality_slider 0", "set " + Options + "/Sec_Video/basic/vs_toggle false");
         Run("click " + Options + " OnOK", "wait 0.5");
         Assert.Null(GameObject.Find(Options));
         Assert.Equal(((int)KeyCode.F).ToString(), Manager.options.GetValue("key_fire"));
+        Assert.Equal(0, QualitySettings.vSyncCount);
 
         Start();
         Assert.Equal(KeyCode.F, Manager.options.GetKeyBinding("key_fire"));
         Assert.Equal(0, QualitySettings.level);
+        Assert.Equal(0, QualitySettings.vSyncCount);
         Run("wait 1.1");
         Assert.Equal(0.3f, GameObject.Find("Manager/AudioManager/music").GetComponent<AudioSource>().volume, 3);
 
@@ -44,6 +46,22 @@ public class OptionsTests : GameTest
         Assert.DoesNotContain("fire", Find<Animator>("Shooter/Body/Arms/ArmsMove/Weapon").triggers);
         Run("key F");
         Assert.Contains("fire", Find<Animator>("Shooter/Body/Arms/ArmsMove/Weapon").triggers);
+    }
+
+    [Fact]
+    public void TheAdvancedPageIsKeptAcrossARestart()
+    {
+        Start();
+        OpenOptions();
+        Run("click " + Options + " OnSectionClicked 3", "click " + Options + " ToAdvanced", "wait 0.1",
+            "set " + Options + "/Sec_Video/advanced/pxl_slider 5", "click " + Options + " OnOK", "wait 0.5");
+
+        Start();
+        Assert.Equal(6, QualitySettings.pixelLightCount);
+        OpenOptions();
+        Run("click " + Options + " OnSectionClicked 3", "click " + Options + " ToAdvanced", "wait 0.1");
+        Assert.Equal("6", Find<Text>(Options + "/Sec_Video/advanced/pxl_label").text);
+        Assert.Equal(6, QualitySettings.pixelLightCount);
     }
 
     [Fact]
@@ -79,15 +97,24 @@ public class OptionsTests : GameTest
     }
 
     [Fact]
-    public void CancelPutsTheControlsBackAndKeepsTheStoredValues()
+    public void CancelPutsTheControlsAndTheLiveVolumesBackAndKeepsTheStoredValues()
     {
         Start();
         OpenOptions();
-        Run("click " + Options + " OnSectionClicked 1", "set " + Options + "/Sec_Mouse/Slider 9", "set " + Options + "/Sec_Mouse/Toggle true");
+        Run("click " + Options + " OnSectionClicked 2", "set " + Options + "/Sec_Audio/Slider_music 0.1", "set " + Options + "/Sec_Audio/Slider_fx 0.2");
+        AudioSource music = GameObject.Find("Manager/AudioManager/music").GetComponent<AudioSource>();
+        AudioSource click = GameObject.Find("Manager/AudioManager/click").GetComponent<AudioSource>();
+        Assert.Equal(0.1f, music.volume);
+        Run("click " + Options + " OnSectionClicked 1");
+        Assert.Equal(0.2f, click.volume);
+        Assert.Equal("5.0", Find<InputField>(Options + "/Sec_Mouse/InputField").text);
+        Run("set " + Options + "/Sec_Mouse/Slider 9", "set " + Options + "/Sec_Mouse/Toggle true");
         Run("click " + Options + " OnSectionClicked 3", "set " + Options + "/Sec_Video/basic/wind_toggle true");
         Run("click " + Options + " OnCancel", "wait 0.5");
 
         Assert.Null(GameObject.Find(Options));
+        Assert.Equal(0.8f, music.volume);
+        Assert.Equal(1f, click.volume);
         Assert.Equal("5", Manager.options.GetValue("mouse_sensivity"));
         Assert.Equal("False", Manager.options.GetValue("mouse_invert"));
         Start();

@@ -1,17 +1,51 @@
 // Stand-in for Unity's UI package (UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems) and
 // its standard image effects (DepthOfField, BlurOptimized): components that keep the values the
-// scripts set and call their listeners; nothing is drawn. Written for this project.
+// scripts set and call their listeners; a control whose value changes, from code or from the player,
+// raises its change event. Nothing is drawn. Written for this project.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-    public class UnityEvent<T>
+    /// <summary>A call wired in the scene: a public method without parameters on a behaviour. It is
+    /// copied with its object by Instantiate, its target pointing at the copy.</summary>
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string methodName;
+    }
+
+    [Serializable]
+    public class UnityEventBase
+    {
+        public List<PersistentCall> persistentCalls = new List<PersistentCall>();
+
+        /// <summary>Host helper: wires the event to a method as the scene does.</summary>
+        public void AddPersistentListener(Object target, string methodName)
+        {
+            persistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+        }
+
+        protected void InvokePersistent()
+        {
+            foreach (PersistentCall c in persistentCalls.ToArray())
+                if (c.target != null)
+                    ((Action)Delegate.CreateDelegate(typeof(Action), c.target, c.methodName))();
+        }
+    }
+
+    public class UnityEvent<T> : UnityEventBase
     {
         [NonSerialized] readonly List<Action<T>> mListeners = new List<Action<T>>();
         public void AddListener(Action<T> a) { mListeners.Add(a); }
+        /// <summary>As in the engine, the calls wired in the scene stay.</summary>
         public void RemoveAllListeners() { mListeners.Clear(); }
-        public void Invoke(T value) { foreach (Action<T> a in mListeners.ToArray()) a(value); }
+        public void Invoke(T value)
+        {
+            InvokePersistent();
+            foreach (Action<T> a in mListeners.ToArray()) a(value);
+        }
     }
 }
 
@@ -62,20 +96,59 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public bool isOn;
+        [Serializable] public class ToggleEvent : UnityEngine.Events.UnityEvent<bool> { }
+
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        bool mIsOn;
+        public bool isOn
+        {
+            get { return mIsOn; }
+            set
+            {
+                if (value == mIsOn) return;
+                mIsOn = value;
+                onValueChanged.Invoke(value);
+            }
+        }
     }
 
     public class Slider : Selectable
     {
+        [Serializable] public class SliderEvent : UnityEngine.Events.UnityEvent<float> { }
+
         public float minValue = 0f;
         public float maxValue = 1f;
+        public SliderEvent onValueChanged = new SliderEvent();
         float mValue;
-        public float value { get { return mValue; } set { mValue = Mathf.Clamp(value, minValue, maxValue); } }
+        public float value
+        {
+            get { return mValue; }
+            set
+            {
+                float v = Mathf.Clamp(value, minValue, maxValue);
+                if (v == mValue) return;
+                mValue = v;
+                onValueChanged.Invoke(v);
+            }
+        }
     }
 
     public class InputField : Selectable
     {
-        public string text = "";
+        [Serializable] public class OnChangeEvent : UnityEngine.Events.UnityEvent<string> { }
+
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
+        string mText = "";
+        public string text
+        {
+            get { return mText; }
+            set
+            {
+                if (value == mText) return;
+                mText = value;
+                onValueChanged.Invoke(value);
+            }
+        }
     }
 
     public class Dropdown : Selectable
