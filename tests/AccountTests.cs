@@ -7,28 +7,53 @@ using Xunit;
 public class AccountTests : GameTest
 {
     [Fact]
-    public void TheLeaderboardShowsTheTotalCashEarnedInASpot()
+    public void TheLeaderboardShowsEachPlayersTotalCashHighestFirst()
     {
-        Start();
-        ShootLastJumperInFlight("Judges Tower");
-        Spot tower = Manager.spots.GetCurrentSpot();
-        Run("release Mouse1");
-        while (Manager.spots.GetCurrentSpot() != null && Time.unscaledTime < 300f) Program.Frame();
-        Assert.True(tower.cashEarned > 100);
+        const string Line = "MenuCanvas/Leaderboards/Board/list_mask/list/player_line(Clone)/";
+        Spot tower;
+        string look;
+        try
+        {
+            System.Environment.SetEnvironmentVariable("GAME_STEAM_NAME", "Alice");
+            Start();
+            ShootLastJumperInFlight("Judges Tower");
+            tower = Manager.spots.GetCurrentSpot();
+            Run("release Mouse1");
+            while (Manager.spots.GetCurrentSpot() != null && Time.unscaledTime < 300f) Program.Frame();
+            Assert.True(tower.cashEarned > 100);
 
-        Run("click MenuCanvas/Menu_SpotSelection OnBackButtonPressed", "wait 0.5",
-            "click MenuCanvas/Menu_Main OnMenuLeaderboardsPressed", "wait 0.5");
-        string look = Program.Look();
+            System.Environment.SetEnvironmentVariable("GAME_STEAM_NAME", "Bob");
+            Start();
+            Find<PlayfabLogin>("PlayfabLogin").UpdateTotalCash(100);
+            Run("click MenuCanvas/Menu_Main OnMenuLeaderboardsPressed", "wait 0.5");
+            look = Program.Look();
+        }
+        finally { System.Environment.SetEnvironmentVariable("GAME_STEAM_NAME", null); }
+
         Assert.DoesNotContain("loading_txt", look);
-        Assert.Contains("list/player_line(Clone)/place: 1", look);
-        Assert.Contains("list/player_line(Clone)/name: Player", look);
-        Assert.Contains("list/player_line(Clone)/score: " + tower.cashEarned + "$", look);
-        Assert.Equal((Color)new Color32(208, 188, 78, 255), Find<Text>("MenuCanvas/Leaderboards/Board/list_mask/list/player_line(Clone)/name").color);
+        Assert.Contains(Line + "place: 1\n" + Line + "name: Alice\n" + Line + "score: " + tower.cashEarned + "$\n"
+            + Line + "place: 2\n" + Line + "name: Bob\n" + Line + "score: 100$\n", look);
+        Assert.Equal((Color)new Color32(208, 188, 78, 255), Find<Text>(Line + "name").color);
 
         Run("set MenuCanvas/Leaderboards/Board/Slider 0.5");
         Assert.Equal(800f, GameObject.Find("MenuCanvas/Leaderboards/Board/list_mask/list").transform.localPosition.y);
         Run("click MenuCanvas/Leaderboards OnBackButtonPressed", "wait 0.5");
         Assert.Equal("Menu_Main", Manager.menuManager.GetCurrentScreen().name);
+    }
+
+    [Fact]
+    public void AReturningPlayersTotalIsLoadedAtLoginWithoutARename()
+    {
+        Start();
+        Find<PlayfabLogin>("PlayfabLogin").UpdateTotalCash(700);
+        string log = "";
+        Debug.sink = line => log += line + "\n";
+        Start();
+
+        Assert.Contains("Loaded total cash: 700", log);
+        Assert.DoesNotContain("Changing user display name", log);
+        Find<PlayfabLogin>("PlayfabLogin").UpdateTotalCash(1);
+        Assert.Contains("Update total cash: old = 700 new = 701", log);
     }
 
     [Fact]

@@ -1,8 +1,10 @@
 // Stand-in for the Steam client and Steamworks.NET (SteamManager, SteamUser, SteamUserStats,
 // SteamFriends, callbacks). Nothing talks to Steam: the client "runs" unless GAME_STEAM=off (or
-// SteamManager.clientRunning is cleared), a session ticket is made up on this machine and its
-// response is queued to the registered handlers for a later frame, achievements are kept in memory,
-// and the persona name comes from GAME_STEAM_NAME. Written for this project.
+// SteamManager.clientRunning is cleared), a session ticket is made up on this machine for the user
+// signed in and its response is queued to the registered handlers for a later frame, achievements
+// are kept in memory and a line is printed when one is first set, as the client's notification,
+// and the persona name comes from GAME_STEAM_NAME, the Steam ID from the persona name. Written for
+// this project.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -86,7 +88,16 @@ namespace Steamworks
         public static EResult ticketResult = EResult.k_EResultOK;
         /// <summary>Whether a ticket response comes at all; a test may clear it.</summary>
         public static bool ticketAnswers = true;
-        public static readonly List<string> issuedTickets = new List<string>();
+        /// <summary>Each ticket made, with the Steam ID of the user it was made for.</summary>
+        public static readonly Dictionary<string, ulong> issuedTickets = new Dictionary<string, ulong>();
+
+        /// <summary>The signed-in user's Steam ID: one for each persona name.</summary>
+        static ulong SteamId()
+        {
+            ulong hash = 14695981039346656037UL;
+            foreach (char c in SteamFriends.GetPersonaName()) { hash ^= c; hash *= 1099511628211UL; }
+            return hash;
+        }
 
         public static HAuthTicket GetAuthSessionTicket(byte[] pTicket, int cbMaxTicket, out uint pcbTicket)
         {
@@ -94,7 +105,7 @@ namespace Steamworks
             byte[] ticket = Guid.NewGuid().ToByteArray();
             pcbTicket = (uint)Math.Min(ticket.Length, cbMaxTicket);
             Array.Copy(ticket, pTicket, pcbTicket);
-            issuedTickets.Add(BitConverter.ToString(ticket, 0, (int)pcbTicket).Replace("-", string.Empty));
+            issuedTickets[BitConverter.ToString(ticket, 0, (int)pcbTicket).Replace("-", string.Empty)] = SteamId();
             if (ticketAnswers)
             {
                 GetAuthSessionTicketResponse_t response = new GetAuthSessionTicketResponse_t { m_hAuthTicket = handle, m_eResult = ticketResult };
@@ -108,7 +119,11 @@ namespace Steamworks
     {
         public static readonly HashSet<string> achievements = new HashSet<string>();
         public static int storeCount;
-        public static bool SetAchievement(string name) { achievements.Add(name); return true; }
+        public static bool SetAchievement(string name)
+        {
+            if (achievements.Add(name)) Debug.Log("Steam: achievement unlocked: " + name);
+            return true;
+        }
         public static bool StoreStats() { storeCount++; return true; }
     }
 
