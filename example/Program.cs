@@ -61,12 +61,15 @@ public static class Program
             switch (words[0])
             {
                 case "click":
+                    if (Unreachable(words[1])) return Refusal(words[1]);
                     Call(words[1], words[2], words.Length > 3 ? words[3] : null);
                     break;
                 case "drag":
+                    if (Unreachable(words[1])) return Refusal(words[1]);
                     Call(words[1], words[2], new PointerEventData { delta = new Vector2(F(words[3]), F(words[4])) });
                     break;
                 case "scroll":
+                    if (Unreachable(words[1])) return Refusal(words[1]);
                     Call(words[1], words[2], new PointerEventData { scrollDelta = new Vector2(0f, F(words[3])) });
                     break;
                 case "set":
@@ -137,6 +140,21 @@ public static class Program
         return words.ToArray();
     }
 
+    /// <summary>Under a CanvasGroup that blocks no raycasts or is not interactable, which the event
+    /// system sends no pointer event through.</summary>
+    static bool Unreachable(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
+        {
+            CanvasGroup g = t.GetComponent<CanvasGroup>();
+            if (g != null && (!g.blocksRaycasts || !g.interactable)) return true;
+        }
+        return false;
+    }
+
+    static string Refusal(string path) { return "refused: " + path + " is on a screen that takes no clicks\n"; }
+
     /// <summary>What a UI button or event trigger does: calls that public method on the object's
     /// behaviours, with the argument converted to its parameter's type.</summary>
     public static void Call(string path, string method, object argument)
@@ -201,7 +219,7 @@ public static class Program
         return sb.ToString();
     }
 
-    /// <summary>Off the screen, or under a faded-out CanvasGroup.</summary>
+    /// <summary>Off the screen, or under a faded-out CanvasGroup or a zero scale.</summary>
     static bool Hidden(Transform t)
     {
         Vector3 p = t.position;
@@ -210,6 +228,7 @@ public static class Program
         {
             CanvasGroup g = t.GetComponent<CanvasGroup>();
             if (g != null && g.alpha <= 0f) return true;
+            if (t.localScale.x == 0f || t.localScale.y == 0f) return true;
         }
         return false;
     }

@@ -171,7 +171,11 @@ public static class Scene
         canvas.localPosition = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
 
         GameObject inGame = UI("InGameMenu", canvas);
-        inGame.AddComponent<CanvasGroup>().alpha = 0f;
+        // Hidden: InGameMenu.Show lets it take clicks when it opens.
+        CanvasGroup inGameGroup = inGame.AddComponent<CanvasGroup>();
+        inGameGroup.alpha = 0f;
+        inGameGroup.interactable = false;
+        inGameGroup.blocksRaycasts = false;
         inGame.AddComponent<InGameMenu>();
         Button("Button_Continue", inGame.transform, "CONTINUE");
         Button("Button_Options", inGame.transform, "OPTIONS");
