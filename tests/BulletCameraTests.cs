@@ -80,14 +80,8 @@ public class BulletCameraTests : GameTest
     public void TheLastJumperHitAtTheHipsFromTheSideComesToRestAndTheNextRoundStarts()
     {
         Start();
-        Spot spot = PlayRun("Judges Tower", 0.5f);
-        Run("hold Mouse1", "wait 0.3");
-        Jumper jumper = Find<Jumper>("Jumper");
-        while (jumper.MBeforeJump) Program.Frame();
-        Run("wait 0.2");
-        Transform hips = jumper.transform.Find("jumper/Armature.001/hips.2");
-        Assert.True(AimAndFire(() => hips, go => go.transform == hips));
-
+        ShootLastJumperInFlight("Judges Tower", 0.2f);
+        Spot spot = Manager.spots.GetCurrentSpot();
         while (spot.currentRound == 1 && Time.unscaledTime < 100f) Program.Frame();
         Assert.Equal(2, spot.currentRound);
         Assert.False(Manager.bulletCamera.mIsOn);

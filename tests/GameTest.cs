@@ -126,17 +126,18 @@ public abstract class GameTest : IDisposable
         return first;
     }
 
-    /// <summary>Into a spot's round of one jumper; zooms in and shoots him in flight, which starts
-    /// the bullet camera.</summary>
-    protected static Jumper ShootLastJumperInFlight(string spotName)
+    /// <summary>Into a spot's round of one jumper; zooms in and, that long after his take-off,
+    /// shoots him at the hips in flight, which starts the bullet camera.</summary>
+    protected static Jumper ShootLastJumperInFlight(string spotName, float afterTakeOff = 0.8f)
     {
         PlayRun(spotName, 0.5f);
         Run("hold Mouse1", "wait 0.3");
         Jumper jumper = Find<Jumper>("Jumper");
         Assert.True(jumper.MLastJumperInSet);
         while (jumper.MBeforeJump) Program.Frame();
-        Run("wait 0.8");
-        ShootAt(jumper);
+        Run("wait " + afterTakeOff);
+        Transform hips = jumper.transform.Find("jumper/Armature.001/hips.2");
+        Assert.True(AimAndFire(() => hips, go => go.transform == hips));
         return jumper;
     }
 
