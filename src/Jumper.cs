@@ -411,6 +411,8 @@ public class Jumper : MonoBehaviour
         
         leftSkiRB.velocity += mPreviousVelocity;
         rightSkiRB.velocity += mPreviousVelocity;
+        leftSkiRB.constraints = RigidbodyConstraints.None;
+        rightSkiRB.constraints = RigidbodyConstraints.None;
         leftSkiRB.useGravity = true;
         rightSkiRB.useGravity = true;
         leftSkiRB.angularVelocity = new Vector3(Random.Range(-1f, 1f), 0f, Random.Range(-1f, 1f));
@@ -518,7 +520,7 @@ public class Jumper : MonoBehaviour
         rightSki.interpolation = RigidbodyInterpolation.Interpolate;
         rightSki.collisionDetectionMode = CollisionDetectionMode.Continuous; // because of small mass
 
-        // Y position is frozen and gravity is off until ApplyStoredVelocity turns gravity on.
+        // Y position is frozen and gravity is off until ApplyStoredVelocity frees them and turns gravity on.
         leftSki.constraints = RigidbodyConstraints.FreezePositionY;
         rightSki.constraints = RigidbodyConstraints.FreezePositionY;
 

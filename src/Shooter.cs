@@ -36,6 +36,7 @@ public partial class Shooter : MonoBehaviour
 
 	private Coroutine  mChangeFovCrt;
 	private Coroutine  mChangeTimeScaleCRT;
+	private Coroutine  mRecoilCRT;
 
 	private Quaternion mCurrentWeaponMoveOffset;
 	private Quaternion mNextWeaponMoveOffset;
@@ -284,6 +285,8 @@ public partial class Shooter : MonoBehaviour
 			Manager.camera.GetComponent<BlurOptimized>().enabled = false;
 			mOptics2D.SetActive(false);
 			StopWeaponMove();
+			if(mRecoilCRT != null)
+				StopCoroutine(mRecoilCRT);
 			mZoomedFull = false;
 			mWeaponCamera.transform.localPosition = Vector3.zero;
 			mWeaponCamera.transform.localRotation = Quaternion.identity;
@@ -388,7 +391,7 @@ public partial class Shooter : MonoBehaviour
 				}
 				else
 				{
-					j.Die(hitPoint, hitNormal, shootDir * this.mBulletHitImpulse, hitObject.name, true);
+					j.Die(hitPoint, hitNormal, shootDir * this.mBulletHitImpulse, jumperColision.name, true);
 				}
 			}
 			else
@@ -407,7 +410,11 @@ public partial class Shooter : MonoBehaviour
 
 
 		if(mZoomedFull)
-			StartCoroutine(Recoil());
+		{
+			if(mRecoilCRT != null)
+				StopCoroutine(mRecoilCRT);
+			mRecoilCRT = StartCoroutine(Recoil());
+		}
 
 		ShopItem currentWeapon = Manager.weaponShop3D.GetEquippedItem(ShopItem.ItemType.Weapon);
 		// Pitch follows Time.timeScale, so shots sound slowed during hold breath.
@@ -594,6 +601,9 @@ public partial class Shooter : MonoBehaviour
 	/// </summary>
 	void LateUpdate()
 	{
+		if(Manager.spots.GetCurrentSpot() == null)
+			return;
+
 		if(Manager.spots.GetCurrentSpot().name == "Baloon")
 		{
 			Transform baloonTransform = GameObject.Find("Enviroment/baloon/balon_gondola").transform;
@@ -664,12 +674,12 @@ public partial class Shooter : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Kicks the weapon camera up by about 0.8 to 1.3 degrees over 0.08 s, then eases back over 0.4
-	/// s.
+	/// Kicks the weapon camera up by about 0.8 to 1.3 degrees from rest over 0.08 s, then eases back
+	/// to rest over 0.4 s. A new shot or zooming out stops a recoil that is still running.
 	/// </summary>
 	IEnumerator Recoil()
 	{
-		Quaternion weaponStartRot = mWeaponCamera.transform.localRotation; 
+		Quaternion weaponStartRot = Quaternion.identity; 
 		Quaternion recoilRotation = weaponStartRot * Quaternion.Euler(Random.Range(-0.8f, -1.3f), Random.Range(-0.4f, 0.4f), 0);
 		
 		float t = 0.0f;
@@ -684,7 +694,7 @@ public partial class Shooter : MonoBehaviour
 		t = 0.0f;
 		while(t < 1.0f)
 		{
-			t += Time.deltaTime / recoildBackoff; 
+			t = Mathf.Min(t + Time.deltaTime / recoildBackoff, 1f); 
 			float tt = t * (2 - t);
 			
 			mWeaponCamera.transform.localRotation = Quaternion.Slerp(recoilRotation, weaponStartRot, tt);

@@ -19,6 +19,12 @@ public class ShootingTests : GameTest
         Assert.Equal(50, PlayerPrefs.GetInt("csh"));
         Assert.Null(GameObject.Find("MenuCanvas/Points/PointsFly(Clone)"));
         Assert.Equal("Hit in a row: 1/2", Find<UnityEngine.UI.Text>("MenuCanvas/Objectives/missions_group/mission1").text);
+
+        // The skis come off and fall free.
+        Transform ski = ((GameObject)typeof(Jumper).GetField("mLeftSki", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(first)).transform;
+        float height = ski.position.y;
+        Run("wait 1");
+        Assert.True(ski.position.y < height - 1f);
     }
 
     [Fact]
@@ -38,6 +44,22 @@ public class ShootingTests : GameTest
         Assert.DoesNotContain("fire", weapon.triggers);
         Run("wait 0.3", "key Mouse0");
         Assert.Contains("fire", weapon.triggers);
+    }
+
+    [Fact]
+    public void TheRecoilOfQuickShotsAndOfAZoomOutComesBackToRest()
+    {
+        Start();
+        Manager.weaponShop3D.GetEquippedItem(ShopItem.ItemType.Weapon).rateOfFire = 1f;
+        PlayRun("Forest", 0.2f);
+        Transform weaponCamera = GameObject.Find("Shooter/Body/Arms/ArmsMove/WeaponCamera").transform;
+        Run("hold Mouse1", "wait 0.3");
+        for (int i = 0; i < 4; i++) Run("key Mouse0", "wait 0.25");
+        Run("wait 1");
+        Assert.True(Quaternion.Angle(weaponCamera.localRotation, Quaternion.identity) < 0.01f);
+
+        Run("key Mouse0", "release Mouse1", "wait 0.1");
+        Assert.Equal(Quaternion.identity, weaponCamera.localRotation);
     }
 
     [Fact]
