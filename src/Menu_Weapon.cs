@@ -76,6 +76,8 @@ public class Menu_Weapon : MonoBehaviour {
 
         // Stop money animation and gun stats animation
         StopAllCoroutines();
+        mCurrentCash.text = Manager.points.GetPoints() + " $";
+        mCurrentCash.gameObject.SetActive(true);
 
         Manager.audioManager.PlaySound2D ("click", 1f, false, false);
 
@@ -96,6 +98,8 @@ public class Menu_Weapon : MonoBehaviour {
 
         // Stop money animation and gun stats animation
         StopAllCoroutines();
+        mCurrentCash.text = Manager.points.GetPoints() + " $";
+        mCurrentCash.gameObject.SetActive(true);
 
         Manager.audioManager.PlaySound2D ("click", 1f, false, false);
 

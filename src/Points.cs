@@ -66,11 +66,12 @@ public class Points : MonoBehaviour {
     {
         if (mPointsCurrentDisplay != mPoints)
         {
-            // The displayed value steps by 5 per frame toward mPoints, up after a gain and down
+            // The displayed value steps by 5 every mPointsChangeSpeed seconds toward mPoints, up after a gain and down
             // after DecreasePoints, and stops on it.
             if (Time.unscaledTime > mLastPointChangeTime + mPointsChangeSpeed)
             {
                 mPointsCurrentDisplay = (int)Mathf.MoveTowards(mPointsCurrentDisplay, mPoints, 5f);
+                mLastPointChangeTime = Time.unscaledTime;
 					mText.text = mPointsCurrentDisplay.ToString()+" $";
             }
         }

@@ -113,7 +113,7 @@ public class Points_Hit : MonoBehaviour {
 			t.text = "Ground Hit " + mGroundPoints +"$";
         }
 
-		mSum.GetComponent<UnityEngine.UI.Text>().text = (mTotalPoints + mGroundPoints + v).ToString()+"$";
+		mSum.GetComponent<UnityEngine.UI.Text>().text = (mTotalPoints + mGroundPoints).ToString()+"$";
     }
 
     IEnumerator ShowAnimatePoints(string elemName, string pointsStr, Color c)
@@ -141,6 +141,7 @@ public class Points_Hit : MonoBehaviour {
             if (scale < 1f)
             {
                 scale = 1f;
+				t.transform.localScale = new Vector3(scale, scale, 1f);
                 break;
             }
 			t.transform.localScale = new Vector3(scale, scale, 1f);

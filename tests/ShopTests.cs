@@ -36,14 +36,16 @@ public class ShopTests : GameTest
         Assert.Contains(Shop + "/CurrentCash: 13000 $", look);
         Assert.Contains(Shop + "/Weapon_stats/Buy_Equip_Button/Text: EQUIP", look);
         Assert.Equal(13000, PlayerPrefs.GetInt("csh"));
-        Run("wait 14");
+        Run("wait 27");
         Assert.Contains("MenuCanvas/Points: 13000 $", Program.Look());
 
         Run("click " + Shop + " OnBuyEquipButton");
         Assert.Contains("Buy_Equip_Button/Text: <color=maroon>EQUIPPED</color>", Program.Look());
 
-        // The last weapon completes the set.
-        Run("click " + Shop + " OnNextPressed", "wait 0.6", "click " + Shop + " OnBuyEquipButton", "wait 1.1");
+        // The last weapon completes the set; the next arrow right after the purchase shows the
+        // cash left.
+        Run("click " + Shop + " OnNextPressed", "wait 0.6", "click " + Shop + " OnBuyEquipButton", "wait 0.3");
+        Run("click " + Shop + " OnPreviousPressed", "wait 1.1");
         Assert.Contains(Shop + "/CurrentCash: 1000 $", Program.Look());
         Assert.Contains("WEAPONS_MASTER", SteamUserStats.achievements);
         Run("click " + Shop + " OnBackPressed", "wait 0.1");
