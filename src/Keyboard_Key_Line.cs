@@ -93,6 +93,8 @@ public class Keyboard_Key_Line : MonoBehaviour {
     public void Select(bool select)
     {
         mSelected = select;
+        // A fade still running from an earlier select would lift the background again.
+        StopAllCoroutines();
         Color c = GetComponent<Image>().color;
         if (select) {
             c.a = 0f;   

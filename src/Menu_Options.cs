@@ -198,6 +198,7 @@ public class Menu_Options:MonoBehaviour
 		Manager.options.SetValue("blood_enabled", mBlood.isOn ? "true" : "false");
 		Manager.options.SetValue("video_quality", mVideoQualitySlider.value.ToString());
 		Manager.options.SetValue("video_pxl", ((int)mPxLCountSlider.value+1).ToString());
+		mPreviousMonitor = PlayerPrefs.GetInt("UnitySelectMonitor");
 		// Runs after all video values are written, so SetVideo reads the new values.
 		Manager.videoManager.SetVideo();
 
@@ -233,7 +234,7 @@ public class Menu_Options:MonoBehaviour
 		mMusicVolumeSlider.value = float.Parse(Manager.options.GetValue("audio_music_volume"));
 		
 		// The monitor dropdown writes the PlayerPrefs entry as soon as it changes, so Cancel has
-		// to put back the value read when the menu opened.
+		// to put back the value read when the menu opened or last applied.
 		PlayerPrefs.SetInt("UnitySelectMonitor", mPreviousMonitor);
 		LoadVOptionsFromStats();
 		Manager.options.ShowOptionsPanel(false);

@@ -43,7 +43,7 @@ public class VideoManager : MonoBehaviour {
 
 
     /// <summary>
-    /// The new texture is only created locally and is not assigned to the camera.
+    /// The old texture is released and a new one at the screen size is given to the camera.
     /// </summary>
     public void ChangeSkeletonRenderTexture()
     {
@@ -54,6 +54,7 @@ public class VideoManager : MonoBehaviour {
         }
         // Create new resolution 
         texture = new RenderTexture(Screen.width, Screen.height, 24, RenderTextureFormat.ARGB32);
+        GameObject.Find("CameraSkeleton").GetComponent<Camera>().targetTexture = texture;
     }
 
 
@@ -95,7 +96,7 @@ public class VideoManager : MonoBehaviour {
         QualitySettings.pixelLightCount = pixelLightCount;
 
         // ** Texture quality **
-        QualitySettings.masterTextureLimit = 0;
+        QualitySettings.masterTextureLimit = texQuality;
 
         // ** Anisotropic filtering **
         QualitySettings.anisotropicFiltering = (AnisotropicFiltering)(anisotropicTextures);

@@ -55,9 +55,12 @@ public class OptionsTests : GameTest
         OpenOptions();
         Run("click " + Options + " OnSectionClicked 3", "click " + Options + " ToAdvanced", "wait 0.1",
             "set " + Options + "/Sec_Video/advanced/pxl_slider 5", "click " + Options + " OnOK", "wait 0.5");
+        Manager.options.SetValue("video_tex_qual", "1");
+        Manager.options.Save();
 
         Start();
         Assert.Equal(6, QualitySettings.pixelLightCount);
+        Assert.Equal(1, QualitySettings.masterTextureLimit);
         OpenOptions();
         Run("click " + Options + " OnSectionClicked 3", "click " + Options + " ToAdvanced", "wait 0.1");
         Assert.Equal("6", Find<Text>(Options + "/Sec_Video/advanced/pxl_label").text);

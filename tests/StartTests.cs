@@ -16,6 +16,7 @@ public class StartTests : GameTest
         Assert.Equal(((int)KeyCode.Mouse0).ToString(), Manager.options.GetValue("key_fire"));
         Assert.Equal(1920, Screen.width);
         Assert.Equal(4, QualitySettings.level);
+        Assert.Equal(1920, Find<Camera>("CameraSkeleton").targetTexture.width);
         AudioSource music = GameObject.Find("Manager/AudioManager/music").GetComponent<AudioSource>();
         Assert.True(music.isPlaying);
         Assert.Equal("music_menu", music.clip.name);
