@@ -24,6 +24,8 @@ public class Menu_Leaderboards : MonoBehaviour {
     }
 
     private void OnLBLoaded(GetLeaderboardResult result) {
+        // The screen may have been left and destroyed before the answer came.
+        if (this == null) return;
         transform.Find("Board/loading_txt").gameObject.SetActive(false);
         for (int i = 0; i < result.Leaderboard.Count; i++) {
             PlayerLeaderboardEntry e = result.Leaderboard[i];

@@ -89,6 +89,8 @@ public class PlayfabLogin : MonoBehaviour
         yield return new WaitForSeconds(time);
         Utils.Log("Waited too long for OnSteamSessionTicketReceived - aborting playfab login");
         mLF.Invoke();
+        // Loading has finished; a ticket that still comes logs in without finishing it again.
+        mLF = delegate { };
     }
 
     void OnSteamSessionTicketReceived(GetAuthSessionTicketResponse_t pCallback)

@@ -75,6 +75,12 @@ public class AccountTests : GameTest
         Run("wait 2");
         Assert.Equal("Menu_Main", Manager.menuManager.GetCurrentScreen().name);
         Assert.False(PlayFabClientAPI.IsClientLoggedIn());
+        // A ticket that comes after the wait logs in and leaves the game where it is.
+        Run("click MenuCanvas/Menu_Main OnWeaponMenuPressed", "wait 0.5");
+        SteamUser.AnswerHeldTickets();
+        Run("wait 0.5");
+        Assert.True(PlayFabClientAPI.IsClientLoggedIn());
+        Assert.Equal("Menu_Weapon", Manager.menuManager.GetCurrentScreen().name);
 
         Program.Start(() => SteamUser.ticketResult = EResult.k_EResultFail);
         Assert.Equal("Menu_Main", Manager.menuManager.GetCurrentScreen().name);

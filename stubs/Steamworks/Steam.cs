@@ -59,6 +59,7 @@ namespace Steamworks
 
         internal static void Reset()
         {
+            SteamUser.AnswerHeldTickets();
             pending.Clear();
             handlers.Clear();
             SteamUserStats.achievements.Clear();
@@ -86,8 +87,16 @@ namespace Steamworks
         static uint sNextTicket = 1;
         /// <summary>What the next ticket response says; a test may set another result.</summary>
         public static EResult ticketResult = EResult.k_EResultOK;
-        /// <summary>Whether a ticket response comes at all; a test may clear it.</summary>
+        /// <summary>Whether a ticket response comes on the next frame; a test may clear it, and
+        /// the responses are then held until it calls AnswerHeldTickets.</summary>
         public static bool ticketAnswers = true;
+        static readonly List<Action> sHeld = new List<Action>();
+
+        public static void AnswerHeldTickets()
+        {
+            SteamAPI.pending.AddRange(sHeld);
+            sHeld.Clear();
+        }
         /// <summary>Each ticket made, with the Steam ID of the user it was made for.</summary>
         public static readonly Dictionary<string, ulong> issuedTickets = new Dictionary<string, ulong>();
 
@@ -106,11 +115,8 @@ namespace Steamworks
             pcbTicket = (uint)Math.Min(ticket.Length, cbMaxTicket);
             Array.Copy(ticket, pTicket, pcbTicket);
             issuedTickets[BitConverter.ToString(ticket, 0, (int)pcbTicket).Replace("-", string.Empty)] = SteamId();
-            if (ticketAnswers)
-            {
-                GetAuthSessionTicketResponse_t response = new GetAuthSessionTicketResponse_t { m_hAuthTicket = handle, m_eResult = ticketResult };
-                SteamAPI.pending.Add(() => SteamAPI.Dispatch(response));
-            }
+            GetAuthSessionTicketResponse_t response = new GetAuthSessionTicketResponse_t { m_hAuthTicket = handle, m_eResult = ticketResult };
+            (ticketAnswers ? SteamAPI.pending : sHeld).Add(() => SteamAPI.Dispatch(response));
             return handle;
         }
     }
