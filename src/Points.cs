@@ -66,8 +66,8 @@ public class Points : MonoBehaviour {
     {
         if (mPointsCurrentDisplay != mPoints)
         {
-            // The displayed value steps by 5 every mPointsChangeSpeed seconds toward mPoints, up after a gain and down
-            // after DecreasePoints, and stops on it.
+            // The displayed value steps by 5 every mPointsChangeSpeed seconds toward mPoints, up
+            // after a gain and down after DecreasePoints, and stops on it.
             if (Time.unscaledTime > mLastPointChangeTime + mPointsChangeSpeed)
             {
                 mPointsCurrentDisplay = (int)Mathf.MoveTowards(mPointsCurrentDisplay, mPoints, 5f);

@@ -48,13 +48,14 @@ public class VideoManager : MonoBehaviour {
     public void ChangeSkeletonRenderTexture()
     {
         // Release old in case it exists
-        RenderTexture texture = GameObject.Find("CameraSkeleton").GetComponent<Camera>().targetTexture;
+        Camera skeletonCamera = GameObject.Find("CameraSkeleton").GetComponent<Camera>();
+        RenderTexture texture = skeletonCamera.targetTexture;
         if (texture != null) {
             texture.Release ();
         }
         // Create new resolution 
         texture = new RenderTexture(Screen.width, Screen.height, 24, RenderTextureFormat.ARGB32);
-        GameObject.Find("CameraSkeleton").GetComponent<Camera>().targetTexture = texture;
+        skeletonCamera.targetTexture = texture;
     }
 
 

@@ -59,7 +59,7 @@ namespace Steamworks
 
         internal static void Reset()
         {
-            SteamUser.AnswerHeldTickets();
+            SteamUser.held.Clear();
             pending.Clear();
             handlers.Clear();
             SteamUserStats.achievements.Clear();
@@ -90,12 +90,12 @@ namespace Steamworks
         /// <summary>Whether a ticket response comes on the next frame; a test may clear it, and
         /// the responses are then held until it calls AnswerHeldTickets.</summary>
         public static bool ticketAnswers = true;
-        static readonly List<Action> sHeld = new List<Action>();
+        internal static readonly List<Action> held = new List<Action>();
 
         public static void AnswerHeldTickets()
         {
-            SteamAPI.pending.AddRange(sHeld);
-            sHeld.Clear();
+            SteamAPI.pending.AddRange(held);
+            held.Clear();
         }
         /// <summary>Each ticket made, with the Steam ID of the user it was made for.</summary>
         public static readonly Dictionary<string, ulong> issuedTickets = new Dictionary<string, ulong>();
@@ -116,7 +116,7 @@ namespace Steamworks
             Array.Copy(ticket, pTicket, pcbTicket);
             issuedTickets[BitConverter.ToString(ticket, 0, (int)pcbTicket).Replace("-", string.Empty)] = SteamId();
             GetAuthSessionTicketResponse_t response = new GetAuthSessionTicketResponse_t { m_hAuthTicket = handle, m_eResult = ticketResult };
-            (ticketAnswers ? SteamAPI.pending : sHeld).Add(() => SteamAPI.Dispatch(response));
+            (ticketAnswers ? SteamAPI.pending : held).Add(() => SteamAPI.Dispatch(response));
             return handle;
         }
     }
