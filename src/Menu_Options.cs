@@ -413,7 +413,7 @@ public class Menu_Options:MonoBehaviour
 		mBlood.isOn = Manager.options.GetValue("blood_enabled") == "true";
 
 		mPxLCountSlider.value = int.Parse(Manager.options.GetValue("video_pxl"))-1;
-		mVideoQualitySlider.value = (float)int.Parse(Manager.options.GetValue("video_quality"));
+		mVideoQualitySlider.value = int.Parse(Manager.options.GetValue("video_quality"));
 		switch((int)mVideoQualitySlider.value)
 		{
 		case 0: mVideoQualityValue.text = "Low"; break;

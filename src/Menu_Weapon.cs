@@ -277,7 +277,7 @@ public class Menu_Weapon : MonoBehaviour {
         while (t < 1f) {
             t = Mathf.Min(t + Time.unscaledDeltaTime, 1f);
             tt = t * (2f - t);
-            currentCash = (int)Mathf.Lerp ((float)previous, (float)targetCash, tt);
+            currentCash = (int)Mathf.Lerp (previous, targetCash, tt);
             mCurrentCash.text = currentCash + " $"; 
             yield return null;
         }

@@ -57,7 +57,7 @@ public class Spot : MonoBehaviour
         if (goalsCount == 0)
             return 0;
 
-        return ((float)goalsDone) / ((float)goalsCount);
+        return (float)goalsDone / goalsCount;
     }
 
     public int GetMissionsCount() { return transform.childCount; }
