@@ -56,8 +56,6 @@ public class Bullet : MonoBehaviour
         Debug.Log("Setting initial bullet pos: " + shooterBulletPos.position);
         mBulletTrans = transform.Find("bullet/Root_bone/Bullet_bone/bullet");
         mRigidB = GetComponent<Rigidbody>();
-        // camPos is computed but not used.
-        Vector3 camPos = transform.position + shooterBulletPos.rotation * Vector3.forward * 1f;
         SetBulletCamMode();
         AttachCamera();
         ShopItem shopWItem = Manager.weaponShop3D.GetEquippedItem(ShopItem.ItemType.Weapon);

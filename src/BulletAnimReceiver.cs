@@ -31,7 +31,6 @@ public class BulletAnimReceiver : MonoBehaviour
     IEnumerator SlowDownTime()
     {
         float t = 0;
-        float tt = 0;
 
         while (t < 1)
         {
@@ -47,7 +46,6 @@ public class BulletAnimReceiver : MonoBehaviour
         yield return new WaitForSecondsRealtime(0.5f);
 
         t = 0;
-        tt = 0;
 
         while (t < 1)
         {

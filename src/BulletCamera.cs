@@ -250,8 +250,6 @@ public class BulletCamera : MonoBehaviour
             int camDirID = GetHitCameraSide(mHitImpulse.normalized, mJumper.transform.rotation * Vector3.forward);
             Debug.Log("View direction = " + camDirID);
 
-            Transform hitTransform = mJumper.FindTransform(mHitGOName);
-
             // Starts 2.6 units from the spine and ends 1 unit from the hit point on the same side.
             Vector3 startEye = OffsetCamera(mJumperSpine.position, camDirID, 1.1f + 1.5f);
             Vector3 dstEye = OffsetCamera(mTarget, camDirID, 1f);

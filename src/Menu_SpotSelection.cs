@@ -92,7 +92,6 @@ public class Menu_SpotSelection:MonoBehaviour
 		Manager.game.SpotSelected(mSelectedSpot);
 		Manager.menuManager.SetScreen(string.Empty);
 
-		Spot spot = Manager.spots.GetCurrentSpot();
 		Manager.audioManager.PlayAmbient("ambience_wind_stereo_loop");
 	}
 	private void PositionSpotButtons()

@@ -308,8 +308,6 @@ public class Spot : MonoBehaviour
     /// </summary>
     IEnumerator CameraOverviewCRT()
     {
-        GameObject topCameraObservator = GameObject.Find("TopObservatorCamera");
-
         Vector3 currentPos = Manager.camera.transform.localPosition;
         Vector3 destination = Random.rotation * Vector3.forward * Random.value * 0.2f;
         float t = 0.0f;

@@ -31,7 +31,6 @@ public class SpotDescription : MonoBehaviour {
         mDistance.text = "Distance: " + s.GetDistance() + "M";
         mKillBonus.text = "Kill Bonus: " + s.killBonus + "$";
 
-        int cash = Manager.points.GetPoints();
         // Progress is a 0..1 fraction turned into a whole percent; 0.456 shows as 45.
         int actualProgress = (int)(s.GetProgressPercentage () * 100f);
         mProgress.text = "Progress " + actualProgress + "%";
