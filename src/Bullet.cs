@@ -102,9 +102,9 @@ public class Bullet : MonoBehaviour
     /// </summary>
     IEnumerator Fly(Vector3 target, float time, bool checkCollision, BulletEvent onEnd = null, bool unscaledTime = true)
     {
-        Vector3 mDir = target - transform.position;
-        mDir.Normalize();
-        transform.rotation = Quaternion.LookRotation(mDir);
+        Vector3 dir = target - transform.position;
+        dir.Normalize();
+        transform.rotation = Quaternion.LookRotation(dir);
 
         Vector3 initialPos = transform.position;
 
@@ -198,10 +198,10 @@ public class Bullet : MonoBehaviour
     {
         Manager.camera.GetComponent<DepthOfField>().enabled = false;
         mBulletCam.HitBCPhase();
-        Vector3 mDir = mTarget - transform.position;
+        Vector3 dir = mTarget - transform.position;
         // Continues nine times the remaining offset past the target over 11 seconds of unscaled
         // time, so the bullet passes through the body while the raycast scores hits.
-        StartCoroutine(Fly(transform.position + mDir * 9, 11.0f, true, null, true));
+        StartCoroutine(Fly(transform.position + dir * 9, 11.0f, true, null, true));
     }
 
     private void PartHit(string partName, Vector3 hitPoint)

@@ -10,12 +10,12 @@ using UnityEngine.Experimental.Director;
 public class BulletAnimReceiver : MonoBehaviour
 {
 
-    Bullet b;
+    Bullet mBullet;
     // Use this for initialization
     void Start()
     {
-        b = transform.parent.GetComponent<Bullet>();
-        b.AttachAnimReceiver(this);
+        mBullet = transform.parent.GetComponent<Bullet>();
+        mBullet.AttachAnimReceiver(this);
     }
 
 

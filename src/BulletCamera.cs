@@ -479,11 +479,11 @@ public class BulletCamera : MonoBehaviour
         hitDirection.y = 0f;
         jumperDirection.y = 0f;
 
-        // Holds an angle in degrees (0..180), not a dot product. Near head-on or from behind the
-        // camera goes to a side, otherwise front or back.
-        float dot = Vector3.Angle(-hitDirection, jumperDirection);        
+        // An angle in degrees (0..180). Near head-on or from behind the camera goes to a side,
+        // otherwise front or back.
+        float angle = Vector3.Angle(-hitDirection, jumperDirection);        
         // Exactly 0 or 180 fails both strict tests and falls to front/back.
-        if (dot > 0f && dot < 45f || dot > 135f && dot < 180f) 
+        if (angle > 0f && angle < 45f || angle > 135f && angle < 180f) 
         {
             return (Random.value < 0.5f) ? 2 : 3;
         }

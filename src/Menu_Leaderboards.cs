@@ -58,13 +58,13 @@ public class Menu_Leaderboards : MonoBehaviour {
     public void OnSliderChanged () {
         // List height against its mask height: scrolling applies only when the list is taller.
         // Example: list 800, mask 500, slider 0.5 moves the list up 150.
-        float maskY = mBoard.GetComponent<RectTransform>().rect.height;
-        float parentY = mBoard.parent.GetComponent<RectTransform>().rect.height;
+        float listHeight = mBoard.GetComponent<RectTransform>().rect.height;
+        float maskHeight = mBoard.parent.GetComponent<RectTransform>().rect.height;
 
         Vector3 newPos = mBoard.localPosition;
         newPos.y = mInitialMessagesY;
-        if (maskY > parentY)
-            newPos.y = mInitialMessagesY + (maskY - parentY)*mSlider.value;
+        if (listHeight > maskHeight)
+            newPos.y = mInitialMessagesY + (listHeight - maskHeight)*mSlider.value;
 
         mBoard.localPosition = newPos;
     }

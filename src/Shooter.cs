@@ -452,25 +452,25 @@ public partial class Shooter : MonoBehaviour
 
 	void UpdateFreeCamera()
 	{
-		float mSpeedMove = mFreeCamMove;
+		float speedMove = mFreeCamMove;
 		if(Input.GetKey(KeyCode.LeftShift))
-			mSpeedMove = mFreeCamSpeedMove;
+			speedMove = mFreeCamSpeedMove;
 		
 		if(Input.GetKey(KeyCode.W))
 		{
-			this.mWorldPos.transform.position = this.mWorldPos.transform.position + this.mWeaponCamera.transform.rotation * Vector3.forward * Time.deltaTime * mSpeedMove;
+			this.mWorldPos.transform.position = this.mWorldPos.transform.position + this.mWeaponCamera.transform.rotation * Vector3.forward * Time.deltaTime * speedMove;
 		}
 		if(Input.GetKey(KeyCode.S))
 		{
-			this.mWorldPos.transform.position = this.mWorldPos.transform.position - this.mWeaponCamera.transform.rotation * Vector3.forward * Time.deltaTime * mSpeedMove;
+			this.mWorldPos.transform.position = this.mWorldPos.transform.position - this.mWeaponCamera.transform.rotation * Vector3.forward * Time.deltaTime * speedMove;
 		}
 		if(Input.GetKey(KeyCode.A))
 		{
-			this.mWorldPos.transform.position = this.mWorldPos.transform.position - this.mWeaponCamera.transform.rotation * Vector3.right * Time.deltaTime * mSpeedMove;
+			this.mWorldPos.transform.position = this.mWorldPos.transform.position - this.mWeaponCamera.transform.rotation * Vector3.right * Time.deltaTime * speedMove;
 		}
 		if(Input.GetKey(KeyCode.D))
 		{
-			this.mWorldPos.transform.position = this.mWorldPos.transform.position + this.mWeaponCamera.transform.rotation * Vector3.right * Time.deltaTime * mSpeedMove;
+			this.mWorldPos.transform.position = this.mWorldPos.transform.position + this.mWeaponCamera.transform.rotation * Vector3.right * Time.deltaTime * speedMove;
 		}
 	}
 	
@@ -614,8 +614,8 @@ public partial class Shooter : MonoBehaviour
 
 		if(Manager.spots.GetCurrentSpot().name == "Chairlift")
 		{
-			Transform baloonTransform = GameObject.Find("Enviroment/Ski_Lift").transform.GetChild(30);
-			Vector3 pos = baloonTransform.position;
+			Transform chairTransform = GameObject.Find("Enviroment/Ski_Lift").transform.GetChild(30);
+			Vector3 pos = chairTransform.position;
 			pos.y += 1.2f;
 			this.mWorldPos.position = pos;
 		}
@@ -726,7 +726,7 @@ public partial class Shooter : MonoBehaviour
 		// mQuadRand always holds the quadrants other than the one just used, so consecutive sways
 		// head into different quadrants.
 		int randomQuad = mQuadRand[Random.Range(0, 3)];
-		Quaternion recoilRotation = Quaternion.identity;
+		Quaternion swayRotation = Quaternion.identity;
 
 		float interpSpeed = Random.Range(1.5f, 3.0f);
 
@@ -736,7 +736,7 @@ public partial class Shooter : MonoBehaviour
 			mQuadRand.Add(1);
 			mQuadRand.Add(2);
 			mQuadRand.Add(3);
-			recoilRotation = Quaternion.Euler(Random.Range(0, mCurrentWeaponSwing), Random.Range(0, mCurrentWeaponSwing), 0);
+			swayRotation = Quaternion.Euler(Random.Range(0, mCurrentWeaponSwing), Random.Range(0, mCurrentWeaponSwing), 0);
 		}
 
 		if(randomQuad == 1)
@@ -745,7 +745,7 @@ public partial class Shooter : MonoBehaviour
 			mQuadRand.Add(0);
 			mQuadRand.Add(2);
 			mQuadRand.Add(3);
-			recoilRotation = Quaternion.Euler(Random.Range(0, mCurrentWeaponSwing), Random.Range(0, -mCurrentWeaponSwing), 0);
+			swayRotation = Quaternion.Euler(Random.Range(0, mCurrentWeaponSwing), Random.Range(0, -mCurrentWeaponSwing), 0);
 		}
 
 		if(randomQuad == 2)
@@ -754,7 +754,7 @@ public partial class Shooter : MonoBehaviour
 			mQuadRand.Add(0);
 			mQuadRand.Add(1);
 			mQuadRand.Add(3);
-			recoilRotation = Quaternion.Euler(Random.Range(0, -mCurrentWeaponSwing), Random.Range(0, mCurrentWeaponSwing), 0);
+			swayRotation = Quaternion.Euler(Random.Range(0, -mCurrentWeaponSwing), Random.Range(0, mCurrentWeaponSwing), 0);
 		}
 
 		if(randomQuad == 3)
@@ -763,7 +763,7 @@ public partial class Shooter : MonoBehaviour
 			mQuadRand.Add(0);
 			mQuadRand.Add(1);
 			mQuadRand.Add(2);
-			recoilRotation = Quaternion.Euler(Random.Range(0, -mCurrentWeaponSwing), Random.Range(0, -mCurrentWeaponSwing), 0);
+			swayRotation = Quaternion.Euler(Random.Range(0, -mCurrentWeaponSwing), Random.Range(0, -mCurrentWeaponSwing), 0);
 		}
 		
 		float t = 0.0f;
@@ -772,7 +772,7 @@ public partial class Shooter : MonoBehaviour
 		{
 			t += Time.deltaTime / interpSpeed; 
 			tt = Mathf.SmoothStep(0, 1, t);
-			mArmsMove.transform.localRotation = Quaternion.Slerp(currentRot, recoilRotation, tt);
+			mArmsMove.transform.localRotation = Quaternion.Slerp(currentRot, swayRotation, tt);
 			// The view camera combines sway and recoil so the scope image moves with the weapon.
 			Manager.camera.transform.localRotation = mArmsMove.transform.localRotation * mWeaponCamera.transform.localRotation;
 			yield return null;

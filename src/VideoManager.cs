@@ -25,17 +25,17 @@ public class VideoManager : MonoBehaviour {
             }
 
             // The windowed option "true" ends up as the false fullscreen argument.
-            bool fullScreen = false;
+            bool windowed = false;
             if (Manager.options.GetValue("video_windowed") == "true")
             {
-                fullScreen = true;
+                windowed = true;
             }
-            Screen.SetResolution(width, height, !fullScreen);
+            Screen.SetResolution(width, height, !windowed);
         }
 
         // Advanced settings
-        int OptVideoQuality = int.Parse(Manager.options.GetValue("video_quality"));
-        SetVideoQualityPreset(OptVideoQuality);
+        int videoQuality = int.Parse(Manager.options.GetValue("video_quality"));
+        SetVideoQualityPreset(videoQuality);
 
         // Update render texture
         ChangeSkeletonRenderTexture();
